@@ -1,0 +1,49 @@
+using obrenix.allinone.model;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace obrenix.allinone.controls;
+
+public partial class DialogWindow : Window
+{
+	public DialogWindow()
+	{
+		InitializeComponent();
+		base.Loaded += DialogWindow_Loaded;
+		// Centring on the owner needs Owner set before showing.
+		base.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+	}
+
+	/// <summary>
+	/// Texts are read once at load; a non-NotifyData DataContext leaves them empty.
+	/// </summary>
+	private void DialogWindow_Loaded(object sender, RoutedEventArgs e)
+	{
+		if (base.DataContext is NotifyData notifyData)
+		{
+			Content.Text = notifyData.Content;
+			Title.Text = notifyData.Title;
+		}
+	}
+
+	/// <summary>
+	/// Setting DialogResult requires the window to have been shown with ShowDialog.
+	/// </summary>
+	private void Exit_OnClick(ClickableImage sender)
+	{
+		base.DialogResult = false;
+		Close();
+	}
+
+	private void Confirm_OnClick(CustomButton sender)
+	{
+		base.DialogResult = true;
+		Close();
+	}
+
+	private void Cancel_OnClick(CustomButton sender)
+	{
+		base.DialogResult = false;
+		Close();
+	}
+}
