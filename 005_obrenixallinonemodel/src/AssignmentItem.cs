@@ -18,6 +18,15 @@ namespace obrenix.allinone.model
 
         #endregion fields
 
+        #region constructors
+
+        public AssignmentItem(int index, string value, string text) : base(index, value, text)
+        {
+            _value = value;
+        }
+
+        #endregion constructors
+
         #region properties
 
         public byte Function

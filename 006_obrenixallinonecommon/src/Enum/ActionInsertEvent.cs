@@ -1,0 +1,8 @@
+namespace obrenix.allinone.common.Enum
+{
+    public enum ActionInsertEvent
+    {
+        After,
+        Before
+    }
+}

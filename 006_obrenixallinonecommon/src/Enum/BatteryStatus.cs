@@ -1,0 +1,9 @@
+namespace obrenix.allinone.common.Enum
+{
+    public enum BatteryStatus
+    {
+        Full,
+        Medium,
+        Low
+    }
+}
