@@ -543,7 +543,7 @@ namespace obrenix.allinone.devices.MOJO7
                                 // Key assignments are read only when both layouts exist, because
                                 // the left layout takes the normal keys and the right layout takes
                                 // the Fn keys.
-                                if (profile.Keys.ContainsKey(LayoutType.Left) && profile.Keys.ContainsKey(LayoutType.Right))
+                                if (profile.Keys.ContainsKey(LayoutType.Normal) && profile.Keys.ContainsKey(LayoutType.Fn))
                                 {
                                     IntPtr pKeysLeft = IntPtr.Zero;
                                     IntPtr pKeysRight = IntPtr.Zero;
@@ -561,7 +561,7 @@ namespace obrenix.allinone.devices.MOJO7
                                             if (QueryKeys(pKeysLeft, profileId))
                                             {
                                                 var keys_data = Marshal.PtrToStructure<KEYS>(pKeysLeft + 2);
-                                                profile.Keys[LayoutType.Left].SetValue(keys_data);
+                                                profile.Keys[LayoutType.Normal].SetValue(keys_data);
                                             }
 
                                             if (ConnectType == ConnectType.Dongle)
@@ -572,7 +572,7 @@ namespace obrenix.allinone.devices.MOJO7
                                             if (QueryKeys_Fn(pKeysRight, profileId))
                                             {
                                                 var keys_data = Marshal.PtrToStructure<KEYS>(pKeysRight + 2);
-                                                profile.Keys[LayoutType.Right].SetValue(keys_data);
+                                                profile.Keys[LayoutType.Fn].SetValue(keys_data);
                                             }
                                         }
                                     }
@@ -772,13 +772,13 @@ namespace obrenix.allinone.devices.MOJO7
                                         {
                                             profile.Light.SetValue(lightData);
                                         }
-                                        if (profile.Keys is not null && profile.Keys.ContainsKey(LayoutType.Left))
+                                        if (profile.Keys is not null && profile.Keys.ContainsKey(LayoutType.Normal))
                                         {
-                                            profile.Keys[LayoutType.Left].SetValue(keysLeftData);
+                                            profile.Keys[LayoutType.Normal].SetValue(keysLeftData);
                                         }
-                                        if (profile.Keys is not null && profile.Keys.ContainsKey(LayoutType.Right))
+                                        if (profile.Keys is not null && profile.Keys.ContainsKey(LayoutType.Fn))
                                         {
-                                            profile.Keys[LayoutType.Right].SetValue(keysRightData);
+                                            profile.Keys[LayoutType.Fn].SetValue(keysRightData);
                                         }
                                     }
                                     else
@@ -960,7 +960,7 @@ namespace obrenix.allinone.devices.MOJO7
                         }
 
                         // On firmware below 1.19 this call sends nothing.
-                        SetWakeMode(WakeMode.UsbBt);
+                        SetWakeMode(WakeMode.Key);
 
                         if (ConnectType == ConnectType.Dongle)
                         {
@@ -1039,8 +1039,8 @@ namespace obrenix.allinone.devices.MOJO7
                     IsLoading = true;
                     if (Open_FeatureDevice())
                     {
-                        var keys = profile.Keys[LayoutType.Left].ToStruct(profile.ProfileId);
-                        var keys_fn = profile.Keys[LayoutType.Right].ToStruct(profile.ProfileId);
+                        var keys = profile.Keys[LayoutType.Normal].ToStruct(profile.ProfileId);
+                        var keys_fn = profile.Keys[LayoutType.Fn].ToStruct(profile.ProfileId);
                         var light = profile.Light.ToStruct(profile.ProfileId);
                         var sensor = profile.Sensor.ToStruct(profile.ProfileId);
                         var rate = profile.Rate.ToStruct(profile.ProfileId);

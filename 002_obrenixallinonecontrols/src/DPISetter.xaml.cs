@@ -17,7 +17,7 @@ namespace obrenix.allinone.controls
     {
         public static readonly DependencyProperty SelectItemProperty = DependencyProperty.Register(nameof(SelectItem), typeof(DpiSettingItem), typeof(DPISetter), new PropertyMetadata(null));
         public static readonly DependencyProperty ItemsProperty = DependencyProperty.Register(nameof(Items), typeof(ObservableCollection<DpiSettingItem>), typeof(DPISetter), new PropertyMetadata(null));
-        public static readonly DependencyProperty CurrentDpiLevelProperty = DependencyProperty.Register(nameof(CurrentDpiLevel), typeof(byte), typeof(DPISetter), new PropertyMetadata(null));
+        public static readonly DependencyProperty CurrentDpiLevelProperty = DependencyProperty.Register(nameof(CurrentDpiLevel), typeof(byte), typeof(DPISetter), new PropertyMetadata((byte)0));
 
         public DPISetter()
         {

@@ -14,12 +14,12 @@ namespace obrenix.allinone.controls
         /// Defaults to null because a collection default would be one instance shared by every menu
         /// bar, so each owner assigns its own.
         /// </summary>
-        public static readonly DependencyProperty MenuItemsProperty = DependencyProperty.Register(nameof(MenuItems), typeof(ObservableCollection<DeviceMenuItem>), typeof(DeviceMenuBar), new PropertyMetadata(null));
-        public ObservableCollection<DeviceMenuItem> MenuItems
+        public static readonly DependencyProperty MenuItemsProperty = DependencyProperty.Register(nameof(MenuItems), typeof(ObservableCollection<model.DeviceMenuItem>), typeof(DeviceMenuBar), new PropertyMetadata(null));
+        public ObservableCollection<model.DeviceMenuItem> MenuItems
         {
             get
             {
-                return (ObservableCollection<DeviceMenuItem>)GetValue(MenuItemsProperty);
+                return (ObservableCollection<model.DeviceMenuItem>)GetValue(MenuItemsProperty);
             }
             set
             {

@@ -248,7 +248,7 @@ public partial class DeviceWidget : UserControl
 			ConnectTypeImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/Connect_24G.png";
 			ConnectTypeText = LanguangeManager.Instance.GetString("ConnectType_Dongle");
 			return;
-		case ConnectType.Usb:
+		case ConnectType.DirectRF:
 			break;
 		}
 		IsShowBattery = false;
@@ -351,7 +351,7 @@ public partial class DeviceWidget : UserControl
 			obj.ConnectTypeImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/Connect_24G.png";
 			obj.ConnectTypeText = LanguangeManager.Instance.GetString("ConnectType_Dongle");
 			return;
-		case ConnectType.Usb:
+		case ConnectType.DirectRF:
 			break;
 		}
 		obj.IsShowBattery = false;

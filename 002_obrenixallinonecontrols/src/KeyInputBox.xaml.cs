@@ -12,7 +12,7 @@ namespace obrenix.allinone.controls
 {
     public partial class KeyInputBox : UserControl
     {
-        public static readonly DependencyProperty KeyProperty = DependencyProperty.Register(nameof(Key), typeof(HidKey), typeof(KeyInputBox), new PropertyMetadata(HidKey.None));
+        public static readonly DependencyProperty KeyProperty = DependencyProperty.Register(nameof(Key), typeof(HidKey), typeof(KeyInputBox), new PropertyMetadata(HidKey.key_none));
         public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register(nameof(IsSelected), typeof(bool), typeof(KeyInputBox), new PropertyMetadata(false));
         public static readonly DependencyProperty UnSelectBorderBrushProperty = DependencyProperty.Register(nameof(UnSelectBorderBrush), typeof(SolidColorBrush), typeof(KeyInputBox), new PropertyMetadata());
         public static readonly DependencyProperty SelectBorderBrushProperty = DependencyProperty.Register(nameof(SelectBorderBrush), typeof(SolidColorBrush), typeof(KeyInputBox), new PropertyMetadata());

@@ -270,17 +270,17 @@ public partial class MacroListActionItem : UserControl, ISelectableControl, IHov
         {
             switch (data.Value)
             {
-                case MacroActionType.Key:
+                case MacroActionType.Keyboard:
                     ActImage = KEYBOARD_ICON_PATH;
-                    ClickImage = data.ActType == MacroKeyActType.Down ? DOWN_ICON_PATH : UP_ICON_PATH;
+                    ClickImage = data.ActType == MacroKeyActType.Press ? DOWN_ICON_PATH : UP_ICON_PATH;
                     break;
-                case MacroActionType.MouseKey:
+                case MacroActionType.Mouse:
                     ActImage = MOUSE_ICON_PATH;
                     // Only mouse keys outside MouseLbutton..MouseXbutton get a down/up icon. Keys
                     // inside that range leave ClickImage as it was.
-                    if (data.Key < HidKey.MouseLbutton || data.Key > HidKey.MouseXbutton)
+                    if (data.Key < HidKey.key_l_button || data.Key > HidKey.key_b5_button)
                     {
-                        ClickImage = data.ActType == MacroKeyActType.Down ? DOWN_ICON_PATH : UP_ICON_PATH;
+                        ClickImage = data.ActType == MacroKeyActType.Press ? DOWN_ICON_PATH : UP_ICON_PATH;
                     }
                     break;
                 case MacroActionType.Delay:
@@ -291,7 +291,7 @@ public partial class MacroListActionItem : UserControl, ISelectableControl, IHov
                 case MacroActionType.None:
                     ActImage = NONE_ICON_PATH;
                     break;
-                case MacroActionType.Text:
+                case MacroActionType.TextScript:
                     ActImage = TEXT_ICON_PATH;
                     break;
             }
@@ -405,16 +405,17 @@ public partial class MacroListActionItem : UserControl, ISelectableControl, IHov
                     // The label is built from the clamped value, so typing 30000 shows "25500ms".
                     act.Text = $"{act.Delay}ms";
 
-                    // Delay1 is used by default. Any delay above 6375 (255 * 25) gets Delay26.
-                    HidKey key = HidKey.Delay1;
+                    // The 25 ms unit is used by default. Any delay above 6375 (255 * 25) gets the
+                    // 50 ms unit, and above 12750 (255 * 50) the 100 ms unit.
+                    HidKey key = HidKey.key_25M;
 
                     if (delay > 255 * 25)
                     {
-                        key = HidKey.Delay26;
+                        key = HidKey.key_50M;
                     }
                     if (delay > 255 * 50)
                     {
-                        key = HidKey.Delay26;
+                        key = HidKey.key_100M;
                     }
                     if (delay > 255 * 100)
                     {

@@ -33,7 +33,7 @@ public partial class RecordButton : IHoverableControl
     private static readonly Thickness ELLIPSE_MARGIN = new Thickness(11, 5.5, 0, 0);
 
     public static readonly DependencyProperty RecordStatusProperty =
-        DependencyProperty.Register("RecordStatus", typeof(RecordStatus), typeof(RecordButton), new PropertyMetadata(RecordStatus.Idle));
+        DependencyProperty.Register("RecordStatus", typeof(RecordStatus), typeof(RecordButton), new PropertyMetadata(RecordStatus.Stopping));
 
     public static readonly DependencyProperty TextProperty =
         DependencyProperty.Register("Text", typeof(String), typeof(RecordButton), new PropertyMetadata(string.Empty));
@@ -64,10 +64,10 @@ public partial class RecordButton : IHoverableControl
         DependencyProperty.Register("TextColor", typeof(SolidColorBrush), typeof(RecordButton), new PropertyMetadata(HOVER_TEXT_BRUSH));
 
     public static readonly DependencyProperty TriangleWidthProperty =
-        DependencyProperty.Register("TriangleWidth", typeof(SolidColorBrush), typeof(RecordButton), new PropertyMetadata(HOVER_TEXT_BRUSH));
+        DependencyProperty.Register("TriangleWidth", typeof(Double), typeof(RecordButton), new PropertyMetadata(DEFAULT_TRIANGLE_WIDTH));
 
     public static readonly DependencyProperty TriangleHeigthProperty =
-        DependencyProperty.Register("TriangleHeigth", typeof(SolidColorBrush), typeof(RecordButton), new PropertyMetadata(HOVER_TEXT_BRUSH));
+        DependencyProperty.Register("TriangleHeigth", typeof(Double), typeof(RecordButton), new PropertyMetadata(DEFAULT_TRIANGLE_HEIGTH));
 
     /// <summary>
     /// Foreground and FontSize take the property defaults here. Later changes to DefaultTextColor
@@ -145,13 +145,13 @@ public partial class RecordButton : IHoverableControl
         set => SetValue(TextColorProperty, value);
     }
 
-    public SolidColorBrush TriangleWidth {
-        get => (SolidColorBrush)GetValue(TriangleWidthProperty);
+    public Double TriangleWidth {
+        get => (Double)GetValue(TriangleWidthProperty);
         set => SetValue(TriangleWidthProperty, value);
     }
 
-    public SolidColorBrush TriangleHeigth {
-        get => (SolidColorBrush)GetValue(TriangleHeigthProperty);
+    public Double TriangleHeigth {
+        get => (Double)GetValue(TriangleHeigthProperty);
         set => SetValue(TriangleHeigthProperty, value);
     }
 

@@ -51,6 +51,11 @@ public partial class ReportRateItem : ISelectableControl
     private readonly SelectEffect _effect;
     private Int32 _rateValue;
 
+    public ReportRateItem() {
+        InitializeComponent();
+        _effect = new SelectEffect(EffectBorder);
+    }
+
     public Boolean IsHover { get; set; }
 
     /// <summary>

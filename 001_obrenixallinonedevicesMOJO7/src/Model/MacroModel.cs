@@ -53,13 +53,13 @@ namespace obrenix.allinone.devices.MOJO7.Model
                         // cast.
                         switch (item.Key)
                         {
-                            case HidKey.HID_接续:
+                            case HidKey.key_25M:
                                 keyinfo = (byte)(item.Delay / 25);
                                 break;
-                            case HidKey.One_Hundred_and_Fifty_Millisecond:
+                            case HidKey.key_50M:
                                 keyinfo = (byte)(item.Delay / 50);
                                 break;
-                            case HidKey.Two_hundred_Millisecond:
+                            case HidKey.key_100M:
                                 keyinfo = (byte)(item.Delay / 100);
                                 break;
                             default:

@@ -90,7 +90,7 @@ namespace obrenix.allinone.devices.MOJO7.Model
             List<ButtonModel> _list = new List<ButtonModel>();
             if (Keys != null)
             {
-                foreach (var item in Keys[LayoutType.Left].GetButtons())
+                foreach (var item in Keys[LayoutType.Normal].GetButtons())
                 {
                     if (item != null)
                     {
@@ -102,7 +102,7 @@ namespace obrenix.allinone.devices.MOJO7.Model
                     }
                 }
 
-                foreach (var item in Keys[LayoutType.FN].GetButtons())
+                foreach (var item in Keys[LayoutType.Fn].GetButtons())
                 {
                     if (item != null)
                     {
@@ -277,8 +277,8 @@ namespace obrenix.allinone.devices.MOJO7.Model
                 Light = new LightModel(),
                 Keys = new()
                 {
-                    { LayoutType.Left, new() },
-                    { LayoutType.FN, new() },
+                    { LayoutType.Normal, new() },
+                    { LayoutType.Fn, new() },
                 },
                 Rate = new RateModel(),
             };

@@ -231,7 +231,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 var lDevices = DevicesManager.Instance.Devices.ToList();
                                 foreach (var item in lDevices)
                                 {
-                                    if (item.ConnectType == ConnectType.USB)
+                                    if (item.ConnectType == ConnectType.DirectRF)
                                     {
                                         DevicesManager.Instance.DeviceRemove(item);
                                     }
@@ -242,7 +242,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 Dispatcher.CurrentDispatcher.Invoke(() =>
                                 {
                                     _curDevice = new Device(DevicesManager.Instance.HomePage);
-                                    _curDevice.ConnectType = ConnectType.USB;
+                                    _curDevice.ConnectType = ConnectType.DirectRF;
                                     _curDevice.OnDataLoaded += OnDataLoaded;
                                     _curDevice.OnClosed += OnClosed;
                                     _curDevice.OnSleep += OnSleep;
@@ -270,7 +270,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 var lDevicesIPC = DevicesManager.Instance.Devices.ToList();
                                 foreach (var item in lDevicesIPC)
                                 {
-                                    if (item.ConnectType == ConnectType.USB)
+                                    if (item.ConnectType == ConnectType.DirectRF)
                                     {
                                         // Bits 8 and up, times ten. For example, lParam 0x0700
                                         // gives 7 and a capacity of 70. The low 8 bits are
@@ -283,7 +283,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 var lDevicesIPCDpi = DevicesManager.Instance.Devices.ToList();
                                 foreach (var item in lDevicesIPCDpi)
                                 {
-                                    if (item.ConnectType == ConnectType.USB)
+                                    if (item.ConnectType == ConnectType.DirectRF)
                                     {
                                         // lParam is passed unchanged as the DPI level. The same
                                         // holds for the profile id below.
@@ -295,7 +295,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 var lDevicesIPCProfile = DevicesManager.Instance.Devices.ToList();
                                 foreach (var item in lDevicesIPCProfile)
                                 {
-                                    if (item.ConnectType == ConnectType.USB)
+                                    if (item.ConnectType == ConnectType.DirectRF)
                                     {
                                         item.SetProfileId(lParam.ToInt32());
                                     }

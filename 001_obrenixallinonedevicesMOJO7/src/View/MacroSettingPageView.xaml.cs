@@ -183,11 +183,11 @@ namespace obrenix.allinone.devices.MOJO7.View
         /// </summary>
         private void GlobalHook_KeyDown(object sender, WindowsHookEx.KeyEventArgs e)
         {
-            if (_viewModel.RecordStatus == RecordStatus.Off)
+            if (_viewModel.RecordStatus == RecordStatus.Recording)
             {
                 if (_viewModel.MacroActionListItems != null)
                 {
-                    var act = _viewModel.NewMacroAction(MacroActionType.Key, MacroKeyActType.Press, HidKeyMap.VirtualKeyToHidKey((byte)e.KeyCode), "");
+                    var act = _viewModel.NewMacroAction(MacroActionType.Keyboard, MacroKeyActType.Press, HidKeyMap.VirtualKeyToHidKey((byte)e.KeyCode), "");
 
                     if (_viewModel.MacroActionListItems != null && act != null)
                     {
@@ -201,12 +201,12 @@ namespace obrenix.allinone.devices.MOJO7.View
                         if (_viewModel.MacroActionListItems.Count > 0 && _viewModel.DelayType == DelayType.Auto)
                         {
                             var delay = currTime.Subtract(_lastAction).Milliseconds;
-                            lastDelayAct = _viewModel.NewMacroAction(MacroActionType.delay, delay, "");
+                            lastDelayAct = _viewModel.NewMacroAction(MacroActionType.Delay, delay, "");
                             _viewModel.MacroActionListItems.Add(lastDelayAct);
                         }
                         else if (_viewModel.MacroActionListItems.Count > 0 && _viewModel.DelayValue > 127)
                         {
-                            lastDelayAct = _viewModel.NewMacroAction(MacroActionType.delay, _viewModel.DelayValue, "");
+                            lastDelayAct = _viewModel.NewMacroAction(MacroActionType.Delay, _viewModel.DelayValue, "");
                             _viewModel.MacroActionListItems.Add(lastDelayAct);
                         }
 
@@ -243,11 +243,11 @@ namespace obrenix.allinone.devices.MOJO7.View
         /// </summary>
         private void GlobalHook_KeyUp(object sender, WindowsHookEx.KeyEventArgs e)
         {
-            if (_viewModel.RecordStatus == RecordStatus.Off)
+            if (_viewModel.RecordStatus == RecordStatus.Recording)
             {
                 if (_viewModel.MacroActionListItems != null)
                 {
-                    var act = _viewModel.NewMacroAction(MacroActionType.Key, MacroKeyActType.Release, HidKeyMap.VirtualKeyToHidKey((byte)e.KeyCode), "");
+                    var act = _viewModel.NewMacroAction(MacroActionType.Keyboard, MacroKeyActType.Release, HidKeyMap.VirtualKeyToHidKey((byte)e.KeyCode), "");
 
                     if (_viewModel.MacroActionListItems != null && act != null)
                     {
@@ -257,12 +257,12 @@ namespace obrenix.allinone.devices.MOJO7.View
                         if (_viewModel.MacroActionListItems.Count > 0 && _viewModel.DelayType == DelayType.Auto)
                         {
                             var delay = currTime.Subtract(_lastAction).Milliseconds;
-                            lastDelayAct = _viewModel.NewMacroAction(MacroActionType.delay, delay, "");
+                            lastDelayAct = _viewModel.NewMacroAction(MacroActionType.Delay, delay, "");
                             _viewModel.MacroActionListItems.Add(lastDelayAct);
                         }
                         else if (_viewModel.MacroActionListItems.Count > 0 && _viewModel.DelayValue > 127)
                         {
-                            lastDelayAct = _viewModel.NewMacroAction(MacroActionType.delay, _viewModel.DelayValue, "");
+                            lastDelayAct = _viewModel.NewMacroAction(MacroActionType.Delay, _viewModel.DelayValue, "");
                             _viewModel.MacroActionListItems.Add(lastDelayAct);
                         }
 
@@ -724,8 +724,8 @@ namespace obrenix.allinone.devices.MOJO7.View
             if (_viewModel.SelectedMacro != null)
             {
                 _lastAction = new TimeSpan(DateTime.Now.Ticks);
-                _viewModel.RecordStatus = _viewModel.RecordStatus == RecordStatus.Off ? RecordStatus.On : RecordStatus.Off;
-                if (_viewModel.RecordStatus == RecordStatus.Off)
+                _viewModel.RecordStatus = _viewModel.RecordStatus == RecordStatus.Recording ? RecordStatus.Stopping : RecordStatus.Recording;
+                if (_viewModel.RecordStatus == RecordStatus.Recording)
                 {
                     MacroActionList.Focus();
                 }
@@ -931,11 +931,11 @@ namespace obrenix.allinone.devices.MOJO7.View
             {
                 if (KeyboardEvent.IsChecked.Value)
                 {
-                    // HidKey.none means no key was chosen, so nothing is inserted.
-                    if (KeyInput.Key != HidKey.none)
+                    // HidKey.key_none means no key was chosen, so nothing is inserted.
+                    if (KeyInput.Key != HidKey.key_none)
                     {
-                        var act = _viewModel.NewMacroAction(MacroActionType.Key, MacroKeyActType.Press, KeyInput.Key, "");
-                        var act1 = _viewModel.NewMacroAction(MacroActionType.Key, MacroKeyActType.Release, KeyInput.Key, "");
+                        var act = _viewModel.NewMacroAction(MacroActionType.Keyboard, MacroKeyActType.Press, KeyInput.Key, "");
+                        var act1 = _viewModel.NewMacroAction(MacroActionType.Keyboard, MacroKeyActType.Release, KeyInput.Key, "");
 
                         if (_viewModel.MacroActionListItems != null && act != null && act1 != null
                             && _viewModel.SelectedFolder != null && _viewModel.SelectedMacro != null)
@@ -1049,7 +1049,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         {
                             // Delay steps take DelayInsert as entered, 1 to 25500, without the
                             // tens scaling used for key and mouse steps.
-                            var act = _viewModel.NewMacroAction(MacroActionType.delay, _viewModel.DelayInsert, "");
+                            var act = _viewModel.NewMacroAction(MacroActionType.Delay, _viewModel.DelayInsert, "");
                             var index = 0;
                             if (_viewModel.SelectedAction != null)
                             {
@@ -1204,15 +1204,15 @@ namespace obrenix.allinone.devices.MOJO7.View
                     {
                         if (s == "LoopCount")
                         {
-                            _viewModel.CurrMacro.LoopType = LoopType.Count;
+                            _viewModel.CurrMacro.LoopType = LoopType.LoopCount;
                         }
                         else if (s == "LoopToPressAgain")
                         {
-                            _viewModel.CurrMacro.LoopType = LoopType.PressAgain;
+                            _viewModel.CurrMacro.LoopType = LoopType.LoopToPressAgain;
                         }
                         else if (s == "LoopToRelease")
                         {
-                            _viewModel.CurrMacro.LoopType = LoopType.Release;
+                            _viewModel.CurrMacro.LoopType = LoopType.LoopToRelease;
                         }
                     }
                 }

@@ -417,20 +417,20 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                     // sent twice and the Fn layout is then sent through the same
                                     // buffer. On a cable connection each send is followed by a 200
                                     // ms pause.
-                                    DriverApi.KEYS obj = profile.Keys[LayoutType.Default].ToStruct(profile.ProfileId);
+                                    DriverApi.KEYS obj = profile.Keys[LayoutType.Normal].ToStruct(profile.ProfileId);
                                     DriverApi.KEYS keys_fn = profile.Keys[LayoutType.Fn].ToStruct(profile.ProfileId);
                                     Marshal.StructureToPtr(obj, keys_data, true);
                                     _device.SendKeys(keys_data, (uint)91);
-                                    if(_device.ConnectType == ConnectType.Cable) {
+                                    if(_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
                                     _device.SendKeys(keys_data, (uint)91);
-                                    if (_device.ConnectType == ConnectType.Cable) {
+                                    if (_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
                                     Marshal.StructureToPtr(keys_fn, keys_data, true);
                                     _device.SendKeys_Fn(keys_data, (uint)91);
-                                    if (_device.ConnectType == ConnectType.Cable) {
+                                    if (_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
                                 }

@@ -52,7 +52,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         /// Key and Modify are overwritten from the profile's AimDpi each time this item is
         /// assigned. The value set here only lasts until the first assignment.
         /// </summary>
-        public static AssignmentItem ACCURATE_CLICK_ITEM = new AssignmentItem(0, nameof(AssignmentValue.AccurateClick), GetString(nameof(AssignmentValue.AccurateClick))) { Function = (byte)AssignmentFunction.EasyAim, Key = (byte)HidKey.KeyboardD };
+        public static AssignmentItem ACCURATE_CLICK_ITEM = new AssignmentItem(0, nameof(AssignmentValue.AccurateClick), GetString(nameof(AssignmentValue.AccurateClick))) { Function = (byte)AssignmentFunction.EasyAim, Key = (byte)HidKey.key_d };
         public static AssignmentItem DPI_PLUS_ITEM = new AssignmentItem(0, DPI_PLUS, GetString(DPI_PLUS)) { Function = (byte)AssignmentFunction.DPIAdjust };
         public static AssignmentItem DPI_REDUCE_ITEM = new AssignmentItem(0, DPI_REDUCE, GetString(DPI_REDUCE)) { Function = (byte)AssignmentFunction.DPIReduce };
         public static AssignmentItem DPI_LOOP_ITEM = new AssignmentItem(0, nameof(AssignmentValue.DpiLoop), GetString(nameof(AssignmentValue.DpiLoop))) { Function = (byte)AssignmentFunction.DpiLoop };
@@ -78,31 +78,31 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         private static AssignmentItem REFRESH_PAGE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.RefreshPage), GetString(nameof(AssignmentValue.RefreshPage))) { Function = (byte)AssignmentFunction.AppWeb5 };
         private static AssignmentItem SEARCH_PAGE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SearchPage), GetString(nameof(AssignmentValue.SearchPage))) { Function = (byte)AssignmentFunction.AppWeb7 };
         private static AssignmentItem ADD_FAVORITE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.AddFavorite), GetString(nameof(AssignmentValue.AddFavorite))) { Function = (byte)AssignmentFunction.AppWeb0 };
-        private static AssignmentItem NEW_TAB_ITEM = new AssignmentItem(0, nameof(AssignmentValue.NewTab), GetString(nameof(AssignmentValue.NewTab))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardT };
+        private static AssignmentItem NEW_TAB_ITEM = new AssignmentItem(0, nameof(AssignmentValue.NewTab), GetString(nameof(AssignmentValue.NewTab))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_t };
         private static AssignmentItem EMAIL_ITEM = new AssignmentItem(0, nameof(AssignmentValue.EMail), GetString(nameof(AssignmentValue.EMail))) { Function = (byte)AssignmentFunction.LaunchEmail };
 
-        private static AssignmentItem CUT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Cut), GetString(nameof(AssignmentValue.Cut))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardX };
-        private static AssignmentItem COPY_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Copy), GetString(nameof(AssignmentValue.Copy))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardC };
-        private static AssignmentItem PASTE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Paste), GetString(nameof(AssignmentValue.Paste))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardV };
-        private static AssignmentItem DELETE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Delete), GetString(nameof(AssignmentValue.Delete))) { Function = (byte)AssignmentFunction.Shortcut, Key = (byte)HidKey.KeyboardDeleteForward };
-        private static AssignmentItem SEARCH_WORD_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SearchWord), GetString(nameof(AssignmentValue.SearchWord))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardF };
-        private static AssignmentItem SELECT_ALL_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SelectAll), GetString(nameof(AssignmentValue.SelectAll))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardA };
-        private static AssignmentItem RECOVER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Recover), GetString(nameof(AssignmentValue.Recover))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardZ };
-        private static AssignmentItem REVOKE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Revoke), GetString(nameof(AssignmentValue.Revoke))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardY };
-        private static AssignmentItem NEW_ITEM = new AssignmentItem(0, nameof(AssignmentValue.New), GetString(nameof(AssignmentValue.New))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardN };
-        private static AssignmentItem OPEN_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Open), GetString(nameof(AssignmentValue.Open))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardO };
-        private static AssignmentItem SAVE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Save), GetString(nameof(AssignmentValue.Save))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardS };
-        private static AssignmentItem PRINT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Print), GetString(nameof(AssignmentValue.Print))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.KeyboardP };
+        private static AssignmentItem CUT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Cut), GetString(nameof(AssignmentValue.Cut))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_x };
+        private static AssignmentItem COPY_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Copy), GetString(nameof(AssignmentValue.Copy))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_c };
+        private static AssignmentItem PASTE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Paste), GetString(nameof(AssignmentValue.Paste))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_v };
+        private static AssignmentItem DELETE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Delete), GetString(nameof(AssignmentValue.Delete))) { Function = (byte)AssignmentFunction.Shortcut, Key = (byte)HidKey.key_del };
+        private static AssignmentItem SEARCH_WORD_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SearchWord), GetString(nameof(AssignmentValue.SearchWord))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_f };
+        private static AssignmentItem SELECT_ALL_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SelectAll), GetString(nameof(AssignmentValue.SelectAll))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_a };
+        private static AssignmentItem RECOVER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Recover), GetString(nameof(AssignmentValue.Recover))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_z };
+        private static AssignmentItem REVOKE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Revoke), GetString(nameof(AssignmentValue.Revoke))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_y };
+        private static AssignmentItem NEW_ITEM = new AssignmentItem(0, nameof(AssignmentValue.New), GetString(nameof(AssignmentValue.New))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_n };
+        private static AssignmentItem OPEN_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Open), GetString(nameof(AssignmentValue.Open))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_o };
+        private static AssignmentItem SAVE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Save), GetString(nameof(AssignmentValue.Save))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_s };
+        private static AssignmentItem PRINT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Print), GetString(nameof(AssignmentValue.Print))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_p };
 
-        private static AssignmentItem EXPLORER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Explorer), GetString(nameof(AssignmentValue.Explorer))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.KeyboardE };
-        private static AssignmentItem ZOOM_OUT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ZoomOut), GetString(nameof(AssignmentValue.ZoomOut))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.KeypadEqualSign };
-        private static AssignmentItem ZOOM_IN_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ZoomIn), GetString(nameof(AssignmentValue.ZoomIn))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.KeyboardMinus };
-        private static AssignmentItem MAXIMIZE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Maximize), GetString(nameof(AssignmentValue.Maximize))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.KeyboardUpArrow };
-        private static AssignmentItem MINIMIZE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Minimize), GetString(nameof(AssignmentValue.Minimize))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.KeyboardDownArrow };
-        private static AssignmentItem DESKTOP_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Desktop), GetString(nameof(AssignmentValue.Desktop))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.KeyboardD };
-        private static AssignmentItem MY_COMPUTER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.MyComputer), GetString(nameof(AssignmentValue.MyComputer))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.KeyboardE };
-        private static AssignmentItem SUSPEND_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Suspend), GetString(nameof(AssignmentValue.Suspend))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftAlt, Key = (byte)HidKey.KeyboardF4 };
-        private static AssignmentItem POWER_OFF_ITEM = new AssignmentItem(0, nameof(AssignmentValue.PowerOff), GetString(nameof(AssignmentValue.PowerOff))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.KeyboardF4 };
+        private static AssignmentItem EXPLORER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Explorer), GetString(nameof(AssignmentValue.Explorer))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_e };
+        private static AssignmentItem ZOOM_OUT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ZoomOut), GetString(nameof(AssignmentValue.ZoomOut))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_equal };
+        private static AssignmentItem ZOOM_IN_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ZoomIn), GetString(nameof(AssignmentValue.ZoomIn))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_neg };
+        private static AssignmentItem MAXIMIZE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Maximize), GetString(nameof(AssignmentValue.Maximize))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_up_arrow };
+        private static AssignmentItem MINIMIZE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Minimize), GetString(nameof(AssignmentValue.Minimize))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_dn_arrow };
+        private static AssignmentItem DESKTOP_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Desktop), GetString(nameof(AssignmentValue.Desktop))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_d };
+        private static AssignmentItem MY_COMPUTER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.MyComputer), GetString(nameof(AssignmentValue.MyComputer))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_e };
+        private static AssignmentItem SUSPEND_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Suspend), GetString(nameof(AssignmentValue.Suspend))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftAlt, Key = (byte)HidKey.key_f4 };
+        private static AssignmentItem POWER_OFF_ITEM = new AssignmentItem(0, nameof(AssignmentValue.PowerOff), GetString(nameof(AssignmentValue.PowerOff))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_f4 };
 
         public static AssignmentItem SHIFT_MODEL_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ShiftClickSwitch), GetString(nameof(AssignmentValue.ShiftClickSwitch))) { Function = (byte)AssignmentFunction.Default };
 
@@ -113,13 +113,13 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         /// Each label is the digit of the key the item sends, not the number of the button it first
         /// sits on. Button1 starts on key 5, Button4 on key 3.
         /// </summary>
-        public static AssignmentItem BUTTON_1_ITEM = new AssignmentItem(0, "5", "5") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.Keyboard5_Vertical_Ellipsis) };
-        public static AssignmentItem BUTTON_2_ITEM = new AssignmentItem(0, "6", "6") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.Keyboard6_Caret) };
-        public static AssignmentItem BUTTON_3_ITEM = new AssignmentItem(0, "7", "7") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.Keyboard7_Ampersand) };
-        public static AssignmentItem BUTTON_4_ITEM = new AssignmentItem(0, "3", "3") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.Keyboard3_Hash) };
-        public static AssignmentItem BUTTON_5_ITEM = new AssignmentItem(0, "2", "2") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.Keyboard2_At) };
-        public static AssignmentItem BUTTON_6_ITEM = new AssignmentItem(0, "1", "1") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.Keyboard1_Exclamation_Mark) };
-        public static AssignmentItem BUTTON_7_ITEM = new AssignmentItem(0, "4", "4") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.Keyboard4_Dollar) };
+        public static AssignmentItem BUTTON_1_ITEM = new AssignmentItem(0, "5", "5") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.key_5) };
+        public static AssignmentItem BUTTON_2_ITEM = new AssignmentItem(0, "6", "6") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.key_6) };
+        public static AssignmentItem BUTTON_3_ITEM = new AssignmentItem(0, "7", "7") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.key_7) };
+        public static AssignmentItem BUTTON_4_ITEM = new AssignmentItem(0, "3", "3") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.key_3) };
+        public static AssignmentItem BUTTON_5_ITEM = new AssignmentItem(0, "2", "2") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.key_2) };
+        public static AssignmentItem BUTTON_6_ITEM = new AssignmentItem(0, "1", "1") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.key_1) };
+        public static AssignmentItem BUTTON_7_ITEM = new AssignmentItem(0, "4", "4") { Function = (byte)AssignmentFunction.Shortcut, Key = ((byte)HidKey.key_4) };
 
         private const string RECOVER_DEFAULT = "RecoverToDefault";
         private const string KEYBOARD_FUNC = "KeyboardFunc";
@@ -315,7 +315,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                     {
                         // The Fn type is written into both layouts, whichever layout is currently
                         // shown.
-                        model.Keys[LayoutType.Common].SetFnType((byte)_fnType);
+                        model.Keys[LayoutType.Normal].SetFnType((byte)_fnType);
                         model.Keys[LayoutType.Fn].SetFnType((byte)_fnType);
                         // Only changed when it differs, so Refresh copying model.FnType back in
                         // causes no extra model write.
@@ -625,7 +625,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
 
             if (Device is Device device && device.CurProfile is ProfileModelItem profileItem && profileItem.Value is ProfileModel profile && profile?.Keys != null)
             {
-                DriverApi.KEYS keys = profile.Keys[LayoutType.Common].ToStruct(profile.ProfileId);
+                DriverApi.KEYS keys = profile.Keys[LayoutType.Normal].ToStruct(profile.ProfileId);
                 DriverApi.KEYS keys_fn = profile.Keys[LayoutType.Fn].ToStruct(profile.ProfileId);
 
                 // The buffers are allocated before the try, and the finally frees them on every

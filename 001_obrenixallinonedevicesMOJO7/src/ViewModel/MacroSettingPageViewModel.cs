@@ -25,7 +25,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         private MacroItem _currMacro;
         private ObservableCollection<UserControl> _macroListItems = new ObservableCollection<UserControl>();
         private ObservableCollection<MacroAction> _macroActionListItems;
-        private RecordStatus _recordStatus = RecordStatus.Idle;
+        private RecordStatus _recordStatus = RecordStatus.Stopping;
         private MacroActionType _macroActionType;
         private DelayType _delayType = DelayType.Fixed;
         private int _delayValue = 50;
@@ -462,15 +462,15 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             string sKey = EnumUtility.GetName(key);
             switch (key)
             {
-                case HidKey.L_Click: sKey = "L_Button"; break;
-                case HidKey.R_Click: sKey = "R_Button"; break;
-                case HidKey.M_Click: sKey = "M_Button"; break;
-                case HidKey.B4_Click: sKey = "B4_Button"; break;
-                case HidKey.B5_Click: sKey = "B5_Button"; break;
-                case HidKey.WheelUp: sKey = "WheelUp"; break;
-                case HidKey.WheelDown: sKey = "WheelDown"; break;
-                case HidKey.WheelLeft: sKey = "TiltLeft"; break;
-                case HidKey.WheelRight: sKey = "TiltRight"; break;
+                case HidKey.key_l_button: sKey = "L_Button"; break;
+                case HidKey.key_r_button: sKey = "R_Button"; break;
+                case HidKey.key_m_button: sKey = "M_Button"; break;
+                case HidKey.key_b4_button: sKey = "B4_Button"; break;
+                case HidKey.key_b5_button: sKey = "B5_Button"; break;
+                case HidKey.key_scrollup_button: sKey = "WheelUp"; break;
+                case HidKey.key_scrolldn_button: sKey = "WheelDown"; break;
+                case HidKey.key_tl_button: sKey = "TiltLeft"; break;
+                case HidKey.key_tr_button: sKey = "TiltRight"; break;
             }
             return new MacroAction(0, type, sType + " (" + sKey + ")")
             {
@@ -483,13 +483,13 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         {
             string sType = LanguangeManager.Instance.GetString(EnumUtility.GetName(type));
             string sKey = EnumUtility.GetName(default(HidKey));
-            var key = HidKey.Byte_1;
+            var key = HidKey.key_25M;
             // Key marks the width of the delay: Byte_1 up to 6375 and Byte_2 above. The 25500 cap
             // applies after that choice, so 30000 gives Byte_2, Delay 25500 and the label 25500ms.
             if (delay > 6375)
-                key = HidKey.Byte_2;
+                key = HidKey.key_50M;
             if (delay > 12750)
-                key = HidKey.Byte_2;
+                key = HidKey.key_50M;
             if (delay > 25500)
             {
                 delay = 25500;

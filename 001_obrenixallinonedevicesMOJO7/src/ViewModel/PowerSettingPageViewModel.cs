@@ -37,7 +37,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             set { SetProperty(ref _sleepTime, value); }
         }
 
-        private WakeMode _wakeMode = WakeMode.BluetoothMouse;
+        private WakeMode _wakeMode = WakeMode.Key;
 
         /// <summary>
         /// 唤醒模式

@@ -63,7 +63,7 @@ namespace obrenix.allinone.controls.KeyAssignControls
                 nameof(LoopType),
                 typeof(LoopType),
                 typeof(KeyAssignMacroList),
-                new PropertyMetadata(LoopType.None));
+                new PropertyMetadata(LoopType.LoopCount));
 
         public LoopType LoopType
         {

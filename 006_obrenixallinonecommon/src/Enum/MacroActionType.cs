@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace obrenix.allinone.common.Enum
 {
     /// <summary>
-    /// Members take values 0–4 by order; each Description holds a dotted "Macro." name.
+    /// Members take values 0–5 by order; each Description holds a dotted "Macro." name.
     /// </summary>
     public enum MacroActionType
     {
@@ -17,5 +17,7 @@ namespace obrenix.allinone.common.Enum
         MouseTrajectory,
         [Description("Macro.TextScript")]
         TextScript,
+        [Description("Macro.None")]
+        None,
     }
 }
