@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
+using obrenix.allinone.viewmodel;
 using System.Windows;
 
 namespace obrenix.allinone
@@ -9,7 +10,10 @@ namespace obrenix.allinone
         public App()
         {
             var services = new ServiceCollection();
-            services.AddSingleton<MainWindowViewModel>();
+            services.AddSingleton<PageContainerViewModel>()
+                    .AddSingleton<HomePageViewModel>()
+                    .AddSingleton<SettingPageViewModel>()
+                    .AddTransient<DevicePageViewModel>();
             Ioc.Default.ConfigureServices(services.BuildServiceProvider());
         }
     }

@@ -29,6 +29,12 @@ namespace obrenix.allinone.view
             DataContext = _viewModel;
         }
 
+        public IPageView Initialization()
+        {
+            _viewModel.Initialization();
+            return this;
+        }
+
         private void DeviceMenuBar_OnItemClick(controls.DeviceMenuItem sender)
         {
             if (_viewModel.MenuItems != null)

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using obrenix.allinone.interfaces.ViewModel;
-using DeviceState = obrenix.allinone.interfaces.Devices.DeviceState;
 
 namespace obrenix.allinone.view
 {
