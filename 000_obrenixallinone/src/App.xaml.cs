@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
+using obrenix.allinone.devices;
 using obrenix.allinone.viewmodel;
 using System.Windows;
 
@@ -13,7 +14,8 @@ namespace obrenix.allinone
             services.AddSingleton<PageContainerViewModel>()
                     .AddSingleton<HomePageViewModel>()
                     .AddSingleton<SettingPageViewModel>()
-                    .AddTransient<DevicePageViewModel>();
+                    .AddTransient<DevicePageViewModel>()
+                    .AddDevices();
             Ioc.Default.ConfigureServices(services.BuildServiceProvider());
         }
     }

@@ -1,11 +1,14 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using obrenix.allinone.controls;
+using obrenix.allinone.devices;
 using obrenix.allinone.interfaces.Devices;
 using obrenix.allinone.interfaces.View;
+using obrenix.allinone.model;
 using obrenix.allinone.view;
 using obrenix.allinone.viewmodel;
-using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Windows;
+using System.Windows.Interop;
 
 namespace obrenix.allinone
 {
@@ -23,8 +26,39 @@ namespace obrenix.allinone
             DataContext = _container;
 
             _homePage = new HomePageView().Initialization(_container);
-            _homePage.SetDevices(new ObservableCollection<IDevice>());
+            DevicesManager.Instance.Devices.CollectionChanged += Devices_CollectionChanged;
+            DevicesManager.Instance.HomePage = _homePage;
             _homePage.BackToHome();
+        }
+
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            var source = (HwndSource)PresentationSource.FromVisual(this);
+            source.AddHook((IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled) =>
+                DevicesManager.Instance.WndMsgProc(hwnd, (uint)msg, wParam, lParam, ref handled));
+            DevicesManager.Instance.WindowsHandleSetted(source.Handle);
+        }
+
+        private void Devices_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (IDevice device in e.NewItems ?? Array.Empty<IDevice>())
+            {
+                device.OnPopupDialog -= ShowDialog;
+                device.OnPopupDialog += ShowDialog;
+                device.OnPopupMessageNotify -= ShowMessage;
+                device.OnPopupMessageNotify += ShowMessage;
+            }
+        }
+
+        private bool ShowDialog(NotifyData data)
+        {
+            return Dispatcher.Invoke(() => new DialogWindow { Owner = this, DataContext = data }.ShowDialog() == true);
+        }
+
+        private void ShowMessage(NotifyData data)
+        {
+            Dispatcher.BeginInvoke(() => new DialogWindow { Owner = this, DataContext = data }.Show());
         }
 
         private void Setting_OnClick(CustomButton sender)

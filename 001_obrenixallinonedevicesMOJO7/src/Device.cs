@@ -48,6 +48,7 @@ namespace obrenix.allinone.devices.MOJO7
 
         public Device(IHomePageView home) : base(home)
         {
+            AppLinkService = new Service.AppLinkService(this);
         }
 
         public delegate void DeviceProfileChangedHandle(IProfileModelItem profile);

@@ -83,7 +83,7 @@ namespace obrenix.allinone.devices.MOJO7.Model
                             var macros = new DriverApi.MACRO()
                             {
                                 Index = (byte)(macro.ListIndex == null || macro.ListIndex.Count <= listindex ? 0 : macro.ListIndex[listindex]),
-                                MacroCodeType = MacroItem.LoopType,
+                                MacroCodeType = (DriverApi.MACRO_CODE_TYPE)MacroItem.LoopType,
                                 MacroExecBehavior = MacroItem.LoopCount,
                                 KeyMacroNumber = 0,
                                 Reserve = new byte[3],

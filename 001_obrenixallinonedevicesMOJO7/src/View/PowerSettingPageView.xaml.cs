@@ -1,13 +1,10 @@
 using System.Windows.Controls;
-using obrenix.allinone.common.Services;
 using obrenix.allinone.controls;
 using obrenix.allinone.interfaces.Devices;
 using obrenix.allinone.interfaces.View;
 using obrenix.allinone.devices.MOJO7.ViewModel;
 using obrenix.allinone.interfaces.ViewModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
-using obrenix.allinone.devices.MOJO7.Services;
-using Mouse = obrenix.allinone.controls.Mouse;
 using System.Windows.Input;
 
 namespace obrenix.allinone.devices.MOJO7.View

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.Win32;
 using obrenix.allinone.controls;
-using obrenix.allinone.common.Services;
 using obrenix.allinone.interfaces;
 using obrenix.allinone.interfaces.Devices;
 using obrenix.allinone.interfaces.View;

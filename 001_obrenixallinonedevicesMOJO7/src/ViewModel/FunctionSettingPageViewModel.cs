@@ -16,12 +16,10 @@ using obrenix.allinone.interfaces.Devices;
 using obrenix.allinone.interfaces.Model;
 using obrenix.allinone.common.Enum;
 using obrenix.allinone.resources.Languange;
-using Common.Enum;
 using static obrenix.allinone.devices.MOJO7.Device;
 using System.Windows.Media;
 using WindowsHookEx;
 using System.ComponentModel;
-using obrenix.allinone.devices.MOJO7.Model.Data;
 
 namespace obrenix.allinone.devices.MOJO7.ViewModel {
     public class FunctionSettingPageViewModel : MOJO7ViewModelBase {
@@ -308,7 +306,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                 }
                             }, cts.Token).ContinueWith(p => {
                                 if (p.IsFaulted) {
-                                    for (var ex = p.Exception; ex != null; ex = ex.InnerException) {
+                                    for (Exception? ex = p.Exception; ex != null; ex = ex.InnerException) {
                                         _logger.Error(ex);
                                     }
                                 }
@@ -354,7 +352,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                 }
                             }, cts.Token).ContinueWith(p => {
                                 if (p.IsFaulted) {
-                                    for (var ex = p.Exception; ex != null; ex = ex.InnerException) {
+                                    for (Exception? ex = p.Exception; ex != null; ex = ex.InnerException) {
                                         _logger.Error(ex);
                                     }
                                 }
@@ -436,7 +434,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                 }
                             }, cts.Token).ContinueWith(p => {
                                 if (p.IsFaulted) {
-                                    for (var ex = p.Exception; ex != null; ex = ex.InnerException) {
+                                    for (Exception? ex = p.Exception; ex != null; ex = ex.InnerException) {
                                         _logger.Error(ex);
                                     }
                                 }

@@ -20,6 +20,7 @@ using obrenix.allinone.common.Utils;
 using System.Threading;
 using obrenix.allinone.viewmodel;
 using obrenix.allinone.controls.KeyAssignControls;
+using KeyAssignMenuItem = obrenix.allinone.model.KeyAssignMenuItem;
 
 namespace obrenix.allinone.devices.MOJO7.ViewModel
 {
@@ -78,31 +79,31 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         private static AssignmentItem REFRESH_PAGE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.RefreshPage), GetString(nameof(AssignmentValue.RefreshPage))) { Function = (byte)AssignmentFunction.AppWeb5 };
         private static AssignmentItem SEARCH_PAGE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SearchPage), GetString(nameof(AssignmentValue.SearchPage))) { Function = (byte)AssignmentFunction.AppWeb7 };
         private static AssignmentItem ADD_FAVORITE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.AddFavorite), GetString(nameof(AssignmentValue.AddFavorite))) { Function = (byte)AssignmentFunction.AppWeb0 };
-        private static AssignmentItem NEW_TAB_ITEM = new AssignmentItem(0, nameof(AssignmentValue.NewTab), GetString(nameof(AssignmentValue.NewTab))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_t };
+        private static AssignmentItem NEW_TAB_ITEM = new AssignmentItem(0, nameof(AssignmentValue.NewTab), GetString(nameof(AssignmentValue.NewTab))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_t };
         private static AssignmentItem EMAIL_ITEM = new AssignmentItem(0, nameof(AssignmentValue.EMail), GetString(nameof(AssignmentValue.EMail))) { Function = (byte)AssignmentFunction.LaunchEmail };
 
-        private static AssignmentItem CUT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Cut), GetString(nameof(AssignmentValue.Cut))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_x };
-        private static AssignmentItem COPY_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Copy), GetString(nameof(AssignmentValue.Copy))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_c };
-        private static AssignmentItem PASTE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Paste), GetString(nameof(AssignmentValue.Paste))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_v };
+        private static AssignmentItem CUT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Cut), GetString(nameof(AssignmentValue.Cut))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_x };
+        private static AssignmentItem COPY_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Copy), GetString(nameof(AssignmentValue.Copy))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_c };
+        private static AssignmentItem PASTE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Paste), GetString(nameof(AssignmentValue.Paste))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_v };
         private static AssignmentItem DELETE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Delete), GetString(nameof(AssignmentValue.Delete))) { Function = (byte)AssignmentFunction.Shortcut, Key = (byte)HidKey.key_del };
-        private static AssignmentItem SEARCH_WORD_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SearchWord), GetString(nameof(AssignmentValue.SearchWord))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_f };
-        private static AssignmentItem SELECT_ALL_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SelectAll), GetString(nameof(AssignmentValue.SelectAll))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_a };
-        private static AssignmentItem RECOVER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Recover), GetString(nameof(AssignmentValue.Recover))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_z };
-        private static AssignmentItem REVOKE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Revoke), GetString(nameof(AssignmentValue.Revoke))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_y };
-        private static AssignmentItem NEW_ITEM = new AssignmentItem(0, nameof(AssignmentValue.New), GetString(nameof(AssignmentValue.New))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_n };
-        private static AssignmentItem OPEN_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Open), GetString(nameof(AssignmentValue.Open))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_o };
-        private static AssignmentItem SAVE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Save), GetString(nameof(AssignmentValue.Save))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_s };
-        private static AssignmentItem PRINT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Print), GetString(nameof(AssignmentValue.Print))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftCtrl, Key = (byte)HidKey.key_p };
+        private static AssignmentItem SEARCH_WORD_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SearchWord), GetString(nameof(AssignmentValue.SearchWord))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_f };
+        private static AssignmentItem SELECT_ALL_ITEM = new AssignmentItem(0, nameof(AssignmentValue.SelectAll), GetString(nameof(AssignmentValue.SelectAll))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_a };
+        private static AssignmentItem RECOVER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Recover), GetString(nameof(AssignmentValue.Recover))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_z };
+        private static AssignmentItem REVOKE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Revoke), GetString(nameof(AssignmentValue.Revoke))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_y };
+        private static AssignmentItem NEW_ITEM = new AssignmentItem(0, nameof(AssignmentValue.New), GetString(nameof(AssignmentValue.New))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_n };
+        private static AssignmentItem OPEN_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Open), GetString(nameof(AssignmentValue.Open))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_o };
+        private static AssignmentItem SAVE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Save), GetString(nameof(AssignmentValue.Save))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_s };
+        private static AssignmentItem PRINT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Print), GetString(nameof(AssignmentValue.Print))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Ctrl, Key = (byte)HidKey.key_p };
 
-        private static AssignmentItem EXPLORER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Explorer), GetString(nameof(AssignmentValue.Explorer))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_e };
-        private static AssignmentItem ZOOM_OUT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ZoomOut), GetString(nameof(AssignmentValue.ZoomOut))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_equal };
-        private static AssignmentItem ZOOM_IN_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ZoomIn), GetString(nameof(AssignmentValue.ZoomIn))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_neg };
-        private static AssignmentItem MAXIMIZE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Maximize), GetString(nameof(AssignmentValue.Maximize))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_up_arrow };
-        private static AssignmentItem MINIMIZE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Minimize), GetString(nameof(AssignmentValue.Minimize))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_dn_arrow };
-        private static AssignmentItem DESKTOP_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Desktop), GetString(nameof(AssignmentValue.Desktop))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_d };
-        private static AssignmentItem MY_COMPUTER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.MyComputer), GetString(nameof(AssignmentValue.MyComputer))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_e };
-        private static AssignmentItem SUSPEND_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Suspend), GetString(nameof(AssignmentValue.Suspend))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftAlt, Key = (byte)HidKey.key_f4 };
-        private static AssignmentItem POWER_OFF_ITEM = new AssignmentItem(0, nameof(AssignmentValue.PowerOff), GetString(nameof(AssignmentValue.PowerOff))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyCodeType.KeyboardLeftMeta, Key = (byte)HidKey.key_f4 };
+        private static AssignmentItem EXPLORER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Explorer), GetString(nameof(AssignmentValue.Explorer))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Win, Key = (byte)HidKey.key_e };
+        private static AssignmentItem ZOOM_OUT_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ZoomOut), GetString(nameof(AssignmentValue.ZoomOut))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Win, Key = (byte)HidKey.key_equal };
+        private static AssignmentItem ZOOM_IN_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ZoomIn), GetString(nameof(AssignmentValue.ZoomIn))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Win, Key = (byte)HidKey.key_neg };
+        private static AssignmentItem MAXIMIZE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Maximize), GetString(nameof(AssignmentValue.Maximize))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Win, Key = (byte)HidKey.key_up_arrow };
+        private static AssignmentItem MINIMIZE_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Minimize), GetString(nameof(AssignmentValue.Minimize))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Win, Key = (byte)HidKey.key_dn_arrow };
+        private static AssignmentItem DESKTOP_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Desktop), GetString(nameof(AssignmentValue.Desktop))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Win, Key = (byte)HidKey.key_d };
+        private static AssignmentItem MY_COMPUTER_ITEM = new AssignmentItem(0, nameof(AssignmentValue.MyComputer), GetString(nameof(AssignmentValue.MyComputer))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Win, Key = (byte)HidKey.key_e };
+        private static AssignmentItem SUSPEND_ITEM = new AssignmentItem(0, nameof(AssignmentValue.Suspend), GetString(nameof(AssignmentValue.Suspend))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Alt, Key = (byte)HidKey.key_f4 };
+        private static AssignmentItem POWER_OFF_ITEM = new AssignmentItem(0, nameof(AssignmentValue.PowerOff), GetString(nameof(AssignmentValue.PowerOff))) { Function = (byte)AssignmentFunction.Shortcut, Modify = (byte)ModifyKeyValue.Win, Key = (byte)HidKey.key_f4 };
 
         public static AssignmentItem SHIFT_MODEL_ITEM = new AssignmentItem(0, nameof(AssignmentValue.ShiftClickSwitch), GetString(nameof(AssignmentValue.ShiftClickSwitch))) { Function = (byte)AssignmentFunction.Default };
 
@@ -1222,10 +1223,10 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
 
                     byte mod = model.ModifyKeyCodeType;
 
-                    if ((mod & 0x01) > 0) { modify += nameof(KeyModify.Ctrl) + "+"; }
-                    if ((mod & 0x02) > 0) { modify += nameof(KeyModify.Shift) + "+"; }
-                    if ((mod & 0x04) > 0) { modify += nameof(KeyModify.Alt) + "+"; }
-                    if ((mod & 0x08) > 0) { modify += nameof(KeyModify.Win) + "+"; }
+                    if ((mod & 0x01) > 0) { modify += nameof(ModifyKeyValue.Ctrl) + "+"; }
+                    if ((mod & 0x02) > 0) { modify += nameof(ModifyKeyValue.Shift) + "+"; }
+                    if ((mod & 0x04) > 0) { modify += nameof(ModifyKeyValue.Alt) + "+"; }
+                    if ((mod & 0x08) > 0) { modify += nameof(ModifyKeyValue.Win) + "+"; }
 
                     HidKey hid = (HidKey)model.KeyIndex;
 
