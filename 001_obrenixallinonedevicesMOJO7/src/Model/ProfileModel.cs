@@ -264,8 +264,8 @@ namespace obrenix.allinone.devices.MOJO7.Model
         }
 
         /// <summary>
-        /// Creates a profile with fresh sub-models. Keys gets both Left and FN, which
-        /// GetMacroButton requires. FnType keeps its default value.
+        /// Creates a profile with fresh sub-models, the sensor at its defaults. Keys gets both
+        /// layouts, which GetMacroButton requires. FnType keeps its default value.
         /// </summary>
         public static ProfileModel New(byte index, string name)
         {
@@ -282,6 +282,7 @@ namespace obrenix.allinone.devices.MOJO7.Model
                 },
                 Rate = new RateModel(),
             };
+            profile.Sensor.ToDefault();
 
             return profile;
         }

@@ -200,7 +200,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         // added only when DelayValue exceeds 127.
                         if (_viewModel.MacroActionListItems.Count > 0 && _viewModel.DelayType == DelayType.Auto)
                         {
-                            var delay = currTime.Subtract(_lastAction).Milliseconds;
+                            var delay = (int)currTime.Subtract(_lastAction).TotalMilliseconds;
                             lastDelayAct = _viewModel.NewMacroAction(MacroActionType.Delay, delay, "");
                             _viewModel.MacroActionListItems.Add(lastDelayAct);
                         }
@@ -256,7 +256,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         MacroAction lastDelayAct = null;
                         if (_viewModel.MacroActionListItems.Count > 0 && _viewModel.DelayType == DelayType.Auto)
                         {
-                            var delay = currTime.Subtract(_lastAction).Milliseconds;
+                            var delay = (int)currTime.Subtract(_lastAction).TotalMilliseconds;
                             lastDelayAct = _viewModel.NewMacroAction(MacroActionType.Delay, delay, "");
                             _viewModel.MacroActionListItems.Add(lastDelayAct);
                         }
@@ -276,9 +276,9 @@ namespace obrenix.allinone.devices.MOJO7.View
                                 {
                                     macroItem.Value.Add(lastDelayAct);
                                 }
-                                // The release step stores DelayValue itself, capped at 127, rather
-                                // than in tens.
-                                act.Delay = _viewModel.DelayValue > 127 ? 127 : _viewModel.DelayValue;
+                                // The release step stores DelayValue in tens, capped at 127, as
+                                // the press step does.
+                                act.Delay = _viewModel.DelayValue > 1270 ? 127 : _viewModel.DelayValue / 10;
                                 macroItem.Value.Add(act);
                                 _viewModel.SaveMacro(_viewModel.SelectedFolder.Text, _viewModel.SelectedMacro.Text, macroItem);
                             }
@@ -771,6 +771,22 @@ namespace obrenix.allinone.devices.MOJO7.View
             }
         }
 
+        /// <summary>
+        /// Moves a step in the displayed list and in the stored macro, which hold the steps in the
+        /// same order, and saves the macro.
+        /// </summary>
+        private void MoveAction(int oldIndex, int newIndex)
+        {
+            _viewModel.MacroActionListItems.Move(oldIndex, newIndex);
+            if (_viewModel.SelectedFolder != null && _viewModel.SelectedMacro?.DataContext is MacroItem macroItem)
+            {
+                var act = macroItem.Value[oldIndex];
+                macroItem.Value.RemoveAt(oldIndex);
+                macroItem.Value.Insert(newIndex, act);
+                _viewModel.SaveMacro(_viewModel.SelectedFolder.Text, _viewModel.SelectedMacro.Text, macroItem);
+            }
+        }
+
         private void MacroActToTop_OnClick(ClickableImage sender)
         {
             if (_viewModel.MacroActionListItems != null && _viewModel.SelectedAction != null)
@@ -788,7 +804,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                             return;
                         }
 
-                        _viewModel.MacroActionListItems.Move(index, 0);
+                        MoveAction(index, 0);
                     }
 
                     MacroActionScrollViewer.ScrollToTop();
@@ -812,7 +828,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                             return;
                         }
 
-                        _viewModel.MacroActionListItems.Move(index, _viewModel.MacroActionListItems.Count - 1);
+                        MoveAction(index, _viewModel.MacroActionListItems.Count - 1);
                     }
 
                     MacroActionScrollViewer.ScrollToBottom();
@@ -835,7 +851,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         {
                             return;
                         }
-                        _viewModel.MacroActionListItems.Move(index, index - 1);
+                        MoveAction(index, index - 1);
                     }
                 }
             }
@@ -857,7 +873,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         {
                             return;
                         }
-                        _viewModel.MacroActionListItems.Move(index, index + 1);
+                        MoveAction(index, index + 1);
                     }
                 }
             }

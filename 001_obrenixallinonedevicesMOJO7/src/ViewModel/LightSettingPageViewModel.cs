@@ -181,15 +181,15 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                         {
                             // The fields are written directly, so the LightMode setter and its
                             // visibility logic do not run here.
-                            SetProperty(ref _lightMode, profile.Light.LightMode);
+                            SetProperty(ref _lightMode, profile.Light.LightMode, nameof(LightMode));
                             // The page's speed scale runs opposite to the stored one. Save applies
                             // the same 6 - x, so a stored 2 shows as 4 and saving 4 writes 2 back.
-                            SetProperty(ref _breathSpeed, (byte)(6 - profile.Light.BreathSpeed));
-                            SetProperty(ref _lightBrightness, profile.Light.LightBrightness);
-                            SetProperty(ref _fixedColor, profile.Light.FixedColor);
-                            SetProperty(ref _sleepTime, profile.Light.SleepTime);
-                            SetProperty(ref _isShowBreathSpeed, profile.Light.LightMode != 0x01);
-                            SetProperty(ref _isShowColorPick, profile.Light.LightMode != 0x03);
+                            SetProperty(ref _breathSpeed, (byte)(6 - profile.Light.BreathSpeed), nameof(BreathSpeed));
+                            SetProperty(ref _lightBrightness, profile.Light.LightBrightness, nameof(LightBrightness));
+                            SetProperty(ref _fixedColor, profile.Light.FixedColor, nameof(FixedColor));
+                            SetProperty(ref _sleepTime, profile.Light.SleepTime, nameof(SleepTime));
+                            SetProperty(ref _isShowBreathSpeed, profile.Light.LightMode != 0x01, nameof(IsShowBreathSpeed));
+                            SetProperty(ref _isShowColorPick, profile.Light.LightMode != 0x03, nameof(IsShowColorPick));
 
                             // Recomputed through the properties so visibility follows the same
                             // rules as the LightMode setter.
@@ -302,7 +302,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             // Fires only for a change raised under the name LightBrightness, which the property
             // setter does. The warning shows when brightness is 7 or more and the notify setting
             // is on.
-            if (e.PropertyName == "LightBrightness" && _lightBrightness >= 7 && _device != null && _settingData.IsDpiNotify)
+            if (e.PropertyName == "LightBrightness" && _lightBrightness >= 7 && _device != null && _settingData.IsHighBrightnessNotify)
             {
                 // 创建并显示气泡消息
                 _device.PopupMessageNotify(new NotifyData

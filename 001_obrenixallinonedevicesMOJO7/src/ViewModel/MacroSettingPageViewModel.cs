@@ -271,7 +271,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                         var fp = System.IO.Path.Combine(_path, _text + ".macro");
                         if (!System.IO.File.Exists(fp))
                         {
-                            macro = new MacroItem(0, new List<MacroAction>(), _text);
+                            macro = new MacroItem(0, new List<MacroAction>(), _text) { Path = fp };
                             var json = JsonSerializer.Serialize(macro, new JsonSerializerOptions() { WriteIndented = true });
                             System.IO.File.WriteAllBytes(fp, Encoding.UTF8.GetBytes(json));
                         }
@@ -484,12 +484,13 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             string sType = LanguangeManager.Instance.GetString(EnumUtility.GetName(type));
             string sKey = EnumUtility.GetName(default(HidKey));
             var key = HidKey.key_25M;
-            // Key marks the width of the delay: Byte_1 up to 6375 and Byte_2 above. The 25500 cap
-            // applies after that choice, so 30000 gives Byte_2, Delay 25500 and the label 25500ms.
+            // Key marks the unit of the delay: 25 ms up to 6375, 50 ms up to 12750 and 100 ms
+            // above. The 25500 cap applies after that choice, so 30000 gives the 100 ms unit,
+            // Delay 25500 and the label 25500ms.
             if (delay > 6375)
                 key = HidKey.key_50M;
             if (delay > 12750)
-                key = HidKey.key_50M;
+                key = HidKey.key_100M;
             if (delay > 25500)
             {
                 delay = 25500;

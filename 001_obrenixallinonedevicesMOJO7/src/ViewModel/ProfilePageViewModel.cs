@@ -297,6 +297,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                 profile.IsEditable = false;
                 profile.OnBoardProfiles = null;
                 profile.Index = boardProfileIndex;
+                var localProfileId = profile.Value.ProfileId;
                 profile.Value.ProfileId = boardProfile.Value.ProfileId;
 
                 boardProfile.IsOnBoard = false;
@@ -305,7 +306,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                 boardProfile.Value.IsRenamed = true;
                 boardProfile.OnBoardProfiles = device.Profiles;
                 boardProfile.Index = index;
-                boardProfile.Value.ProfileId = profile.Value.ProfileId;
+                boardProfile.Value.ProfileId = localProfileId;
 
                 Profiles.Insert(index, boardProfile);
                 device.Profiles.Insert(boardProfileIndex, profile);
