@@ -18,5 +18,11 @@ namespace obrenix.allinone
                     .AddDevices();
             Ioc.Default.ConfigureServices(services.BuildServiceProvider());
         }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            new MainWindow().Show();
+        }
     }
 }
