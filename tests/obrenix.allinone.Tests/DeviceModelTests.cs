@@ -44,7 +44,9 @@ namespace obrenix.allinone.Tests
             Assert.Equal(new byte[] { 17, 0, 34 }, bytes[31..34]);
 
             var read = new KeysModel();
-            read.SetValue(Marshal.PtrToStructure<DriverApi.KEYS>(GCHandle.Alloc(bytes, GCHandleType.Pinned).AddrOfPinnedObject()));
+            var pinned = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            read.SetValue(Marshal.PtrToStructure<DriverApi.KEYS>(pinned.AddrOfPinnedObject()));
+            pinned.Free();
             Assert.Equal(DriverApi.BUTTON_FUNCTION_TABLE.AssignMacro, read.LeftClick.ButtonFunction);
             Assert.Equal(3, read.LeftClick.KeyIndex);
 
