@@ -49,6 +49,11 @@ namespace obrenix.allinone
                 device.OnPopupMessageNotify -= ShowMessage;
                 device.OnPopupMessageNotify += ShowMessage;
             }
+            // An unplugged device's page gives way to the home page.
+            if (e.OldItems?.Cast<IDevice>().Any(device => device.DevicePage == _container.CurrentPageView) == true)
+            {
+                _homePage.BackToHome();
+            }
         }
 
         private bool ShowDialog(NotifyData data)
@@ -58,7 +63,13 @@ namespace obrenix.allinone
 
         private void ShowMessage(NotifyData data)
         {
-            Dispatcher.BeginInvoke(() => new DialogWindow { Owner = this, DataContext = data }.Show());
+            // Modal, as DialogWindow's buttons need, but queued so the caller does not wait.
+            Dispatcher.BeginInvoke(() => new DialogWindow { Owner = this, DataContext = data }.ShowDialog());
+        }
+
+        private void Home_OnClick(CustomButton sender)
+        {
+            _homePage.BackToHome();
         }
 
         private void Setting_OnClick(CustomButton sender)

@@ -1,8 +1,12 @@
+using CommunityToolkit.Mvvm.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection;
 using obrenix.allinone.common.Enum;
+using obrenix.allinone.devices;
 using obrenix.allinone.devices.MOJO7;
 using obrenix.allinone.devices.MOJO7.Api;
 using obrenix.allinone.devices.MOJO7.Model;
 using obrenix.allinone.devices.MOJO7.Service;
+using obrenix.allinone.viewmodel;
 using System.Runtime.InteropServices;
 using Xunit;
 
@@ -41,6 +45,21 @@ namespace obrenix.allinone.Tests
                 await Task.Delay(50);
             }
             Assert.Equal(3, CurrentProfileId());
+        }
+
+        [Fact]
+        public void NewFirmwareMark_FollowsTheDevicesThatHaveIt()
+        {
+            Ioc.Default.ConfigureServices(new Microsoft.Extensions.DependencyInjection.ServiceCollection().AddSingleton<SettingPageViewModel>().BuildServiceProvider());
+            var settings = Ioc.Default.GetRequiredService<SettingPageViewModel>();
+            var device = new Device(null!) { IsFwNewUpdate = true };
+            DevicesManager.Instance.Devices.Add(device);
+
+            DevicesManager.Instance.NewFwChecked();
+            Assert.True(settings.IsFwNewUpdate);
+
+            DevicesManager.Instance.DeviceRemove(device);
+            Assert.False(settings.IsFwNewUpdate);
         }
 
         private static byte CurrentProfileId()

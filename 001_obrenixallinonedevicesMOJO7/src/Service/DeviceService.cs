@@ -383,11 +383,14 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                                 DevicesManager.Instance.HomePage.SetDevice(_curDevice, false);
                                             }
                                         }
+                                        // The home page adds the device later, so it gets this
+                                        // reading here.
+                                        _curDevice.BatteryCapacity = (lParam.ToInt32() >> 8) * 10;
                                     });
                                     _logger.Debug("Device [MOJO7] via Dongle was connected.");
                                 }
-                                // The battery value is still applied to every Dongle entry,
-                                // including one created just above.
+                                // The battery value is still applied to every Dongle entry the
+                                // list already holds.
                                 var lDevicesIPCDongle = DevicesManager.Instance.Devices.ToList();
                                 foreach (var item in lDevicesIPCDongle)
                                 {

@@ -109,9 +109,11 @@ namespace obrenix.allinone.devices
             OnClosed?.Invoke(this);
         }
 
+        /// <summary>
+        /// A device woken from sleep keeps its data and its sleep setting; nothing is reloaded.
+        /// </summary>
         public void Wakeup()
         {
-            IsSleep = false;
         }
 
         public void PopupMessageNotify(NotifyData data)

@@ -1,5 +1,7 @@
 using obrenix.allinone.interfaces.Devices;
 using obrenix.allinone.interfaces.View;
+using CommunityToolkit.Mvvm.DependencyInjection;
+using obrenix.allinone.viewmodel;
 using System.Collections.ObjectModel;
 
 namespace obrenix.allinone.devices
@@ -53,13 +55,16 @@ namespace obrenix.allinone.devices
         public void DeviceRemove(IDevice device)
         {
             Devices.Remove(device);
+            NewFwChecked();
         }
 
         /// <summary>
-        /// A device finished checking for new firmware; its IsFwNewUpdate says the result.
+        /// A device finished checking for new firmware (or left): the settings page marks the new
+        /// firmware while some device has one.
         /// </summary>
         public void NewFwChecked()
         {
+            Ioc.Default.GetRequiredService<SettingPageViewModel>().IsFwNewUpdate = Devices.Any(device => device.IsFwNewUpdate);
         }
     }
 }

@@ -6,11 +6,21 @@ namespace obrenix.allinone.viewmodel
     public class SettingPageViewModel : HomePageViewModel
     {
         private bool _isAppUpdating;
+        private bool _isFwNewUpdate;
 
         public bool IsAppUpdating
         {
             get => _isAppUpdating;
             set => SetProperty(ref _isAppUpdating, value);
+        }
+
+        /// <summary>
+        /// Some device has newer firmware; the page marks it.
+        /// </summary>
+        public bool IsFwNewUpdate
+        {
+            get => _isFwNewUpdate;
+            set => SetProperty(ref _isFwNewUpdate, value);
         }
     }
 }
