@@ -122,9 +122,14 @@ namespace obrenix.allinone.controls
             if (sender is DPISetterItem item && sender != null && sender.IsSelected && item.DataContext is DpiSettingItem dpiSettingItem)
             {
                 // Index 0 becomes level 1; the byte cast keeps only the low 8 bits, so levels
-                // above 255 wrap.
+                // above 255 wrap. A level that is already current (shown from the profile or the
+                // mouse's own button) raises no change.
+                var isChanged = CurrentDpiLevel != (byte)(item.Index + 1);
                 CurrentDpiLevel = (byte)(item.Index + 1);
-                OnSelectItemChanged?.Invoke(dpiSettingItem);
+                if (isChanged)
+                {
+                    OnSelectItemChanged?.Invoke(dpiSettingItem);
+                }
                 // Clears every other item so that at most one stays selected; the sender's own
                 // data item is left untouched.
                 foreach (DpiSettingItem setting in Items)

@@ -63,7 +63,7 @@ namespace obrenix.allinone.devices.MOJO7.Common
     /// </summary>
     public enum ModifyKeyCodeType : byte
     {
-        KeyDPIArgMulToBy_1 = 1,
-        KeyDPIArgMulToBy_2 = 2,
+        KeyDPIArgMulToBy_1 = 0,
+        KeyDPIArgMulToBy_2 = 1,
     }
 }

@@ -41,7 +41,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         public byte Lift {
             get => _lift;
             set { 
-                SetProperty(ref _lift, value);
+                if (!SetProperty(ref _lift, value)) return;
                 // Each change starts a separate save on the thread pool without waiting. The
                 // result is discarded, and the save sends the whole sensor block, not just this
                 // field.
@@ -74,7 +74,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         public bool AngleSnap {
             get => _angleSnap; 
             set {
-                SetProperty(ref _angleSnap, value);
+                if (!SetProperty(ref _angleSnap, value)) return;
                 Task.Run(async () => { 
                     return await Save(); 
                 });
@@ -116,7 +116,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         public byte DpiOnOff {
             get => _dpiOnOff; 
             set {
-                SetProperty(ref _dpiOnOff, value);
+                if (!SetProperty(ref _dpiOnOff, value)) return;
                 Task.Run(async () => {
                     return await Save();
                 });
@@ -148,7 +148,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         public byte Rate {
             get => _rate; 
             set {
-                SetProperty(ref _rate, value);
+                if (!SetProperty(ref _rate, value)) return;
                 Task.Run(async () => {
                     return await SaveRate();
                 });
