@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using CommunityToolkit.Mvvm.DependencyInjection;
+using obrenix.allinone.common.Enum;
 using obrenix.allinone.controls;
 using obrenix.allinone.devices.MOJO7.ViewModel;
 using obrenix.allinone.interfaces;
@@ -200,8 +201,12 @@ namespace obrenix.allinone.devices.MOJO7.View
         private void Radio_Checked(object sender, RoutedEventArgs e)
         {
             // Changing view side or key layer drops the key selection, so no key stays selected
-            // across a view change.
+            // across a view change. The layer radios choose the layer the assignments go to.
             UnselectKey();
+            if (_viewModel != null && (sender == NormalRadio || sender == FnRadio))
+            {
+                _viewModel.Layout = sender == FnRadio ? LayoutType.Fn : LayoutType.Normal;
+            }
         }
 
         private void OnMouseDown(object sender, MouseButtonEventArgs e)

@@ -212,7 +212,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         private Dictionary<int, IKeyAssignFunctionList> _functionListDic;
         /// <summary>
         /// Each entry holds the button name, the item it replaced and the new item. CancelAction
-        /// pops them newest first. Only a fully successful Save clears it.
+        /// pops them newest first. Only a fully successful Save or a change of layer clears it.
         /// </summary>
         private Stack<KeyAssignAction> _assignStack = new Stack<KeyAssignAction>();
         private ObservableCollection<AssignmentItem> _macroKeys = new ObservableCollection<AssignmentItem>();
@@ -293,6 +293,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             set
             {
                 SetProperty(ref _layout, value);
+                // Cancel undoes only the shown layer's assignments.
+                _assignStack.Clear();
                 SelectedKey = null;
                 Refresh();
             }
@@ -917,6 +919,12 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             {
                 if (_selectedKey is FrameworkElement element)
                 {
+                    // The macro takes the loop chosen in the list; its file and this item follow.
+                    if (item.MacroItem != null)
+                    {
+                        item.MacroItem.LoopType = LoopType;
+                        item.MacroItem.LoopCount = LoopCount;
+                    }
                     SetKeyAssignItem(element.Name, item);
                 }
             }
