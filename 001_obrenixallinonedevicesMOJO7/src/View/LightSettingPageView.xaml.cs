@@ -83,6 +83,8 @@ namespace obrenix.allinone.devices.MOJO7.View
 
         private void Cancel_OnClick(CustomButton sender)
         {
+            // Back to the current profile's saved light settings.
+            this._viewModel.Refresh();
         }
 
         private void LightColorPicker_OnColorPickerColorChanged(ColorPicker sender, System.Windows.Media.Color color)

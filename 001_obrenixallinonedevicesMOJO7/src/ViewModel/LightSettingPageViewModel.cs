@@ -93,7 +93,22 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         public byte LightBrightness
         {
             get => _lightBrightness;
-            set => SetProperty(ref _lightBrightness, value);
+            set
+            {
+                // The warning shows when the user raises the brightness to 7 or more and the notify
+                // setting is on; Refresh writes the field, so a loaded profile shows none.
+                var isRaisedHigh = _lightBrightness < 7 && value >= 7;
+                SetProperty(ref _lightBrightness, value);
+                if (isRaisedHigh && _device != null && _settingData.IsHighBrightnessNotify)
+                {
+                    // 创建并显示气泡消息
+                    _device.PopupMessageNotify(new NotifyData
+                    {
+                        Title = GetString("Warning"),
+                        Content = GetString("HighBrightnessWarning")
+                    });
+                }
+            }
         }
 
         /// <summary>
@@ -290,27 +305,6 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         private void OnProfileChanged(IProfileModelItem profile)
         {
             Refresh();
-        }
-        /// <summary>
-        /// 属性改变通知
-        /// </summary>
-        /// <param name="e"></param>
-        protected override void OnPropertyChanged(PropertyChangedEventArgs e)
-        {
-            base.OnPropertyChanged(e);
-
-            // Fires only for a change raised under the name LightBrightness, which the property
-            // setter does. The warning shows when brightness is 7 or more and the notify setting
-            // is on.
-            if (e.PropertyName == "LightBrightness" && _lightBrightness >= 7 && _device != null && _settingData.IsHighBrightnessNotify)
-            {
-                // 创建并显示气泡消息
-                _device.PopupMessageNotify(new NotifyData
-                {
-                    Title = GetString("Warning"),
-                    Content = GetString("HighBrightnessWarning")
-                });
-            }
         }
         //语言改变通知
         protected override void OnLanguageChangedNotifyHandler()
