@@ -163,6 +163,8 @@ namespace obrenix.allinone.devices.MOJO7.View
         {
             if (sender.DataContext is ProfileModelItem p)
             {
+                // The edited name reaches the profile before it is saved.
+                p.Text = sender.Text;
                 return _viewModel.ChangeProfileName(p);
             }
 
