@@ -157,8 +157,8 @@ namespace obrenix.allinone.devices.MOJO7.View
                             {
                                 // The tilt is taken only while the mouse event type is chosen and
                                 // the mouse input box is selected. Codes 8 and 7 get no release
-                                // step when inserted, because insertion adds a release only below
-                                // 4.
+                                // step when inserted, because insertion adds a release only to the
+                                // click buttons 0 to 4.
                                 if (MouseInput.IsSelected)
                                 {
                                     MouseInput.SetText(val >= 0 ? "TiltRight" : "TiltLeft");
@@ -311,6 +311,15 @@ namespace obrenix.allinone.devices.MOJO7.View
                     if (sender is MacroListFolderItem folderItem)
                     {
                         _viewModel.SelectedFolder = folderItem;
+                        // A macro selected in another folder is dropped, so no action combines
+                        // this folder with its name.
+                        if (_viewModel.SelectedMacro != null && !folderItem.Equals(_viewModel.SelectedMacro.FolderItem))
+                        {
+                            _viewModel.SelectedMacro.IsSelected = false;
+                            _viewModel.SelectedMacro = null;
+                            _viewModel.MacroActionListItems = null;
+                            _viewModel.CurrMacro = null;
+                        }
                     }
                 }
             }
@@ -354,6 +363,11 @@ namespace obrenix.allinone.devices.MOJO7.View
                             // unchanged, so edits are applied to both.
                             _viewModel.MacroActionListItems = new System.Collections.ObjectModel.ObservableCollection<MacroAction>(macroItem.Value);
                             _viewModel.CurrMacro = macroItem;
+                            // The loop radios show this macro's loop type.
+                            foreach (var radio in new[] { LoopCountRadio, LoopToPressAgainRadio, LoopToReleaseRadio })
+                            {
+                                radio.IsChecked = (string)radio.Tag == macroItem.LoopType.ToString();
+                            }
                         }
                     }
                 }
@@ -440,7 +454,20 @@ namespace obrenix.allinone.devices.MOJO7.View
         /// </summary>
         private bool MacroFolderItem_OnTextChanged(MacroListFolderItem folderItem, string oldValue)
         {
-            return _viewModel.ChangeMacroFolderName(oldValue, folderItem.Text);
+            if (!_viewModel.ChangeMacroFolderName(oldValue, folderItem.Text))
+            {
+                return false;
+            }
+
+            // The folder's macro files moved with it.
+            foreach (var item in _viewModel.MacroItems[folderItem])
+            {
+                if (item.DataContext is MacroItem macro)
+                {
+                    macro.Path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folderItem.Text, System.IO.Path.GetFileName(macro.Path));
+                }
+            }
+            return true;
         }
 
         /// <summary>
@@ -691,8 +718,8 @@ namespace obrenix.allinone.devices.MOJO7.View
 
         /// <summary>
         /// A macro without a folder cannot be renamed. The model text and file change only when
-        /// ChangeMacroName succeeds. The returned value reports only that the item is backed by a
-        /// MacroItem.
+        /// ChangeMacroName succeeds, and its result is returned, so a failed rename is rolled back
+        /// in the list.
         /// </summary>
         private bool MacroItem_OnTextChanged(MacroListItem macroItem, string oldValue)
         {
@@ -703,13 +730,14 @@ namespace obrenix.allinone.devices.MOJO7.View
 
             if (macroItem.DataContext is MacroItem macro)
             {
-                if (_viewModel.ChangeMacroName(macro, macroItem.FolderItem.Text, oldValue, macroItem.Text))
+                var isRenamed = _viewModel.ChangeMacroName(macro, macroItem.FolderItem.Text, oldValue, macroItem.Text);
+                if (isRenamed)
                 {
                     macro.Text = macroItem.Text;
                     _viewModel.SaveMacro(macroItem.FolderItem.Text, macroItem.Text, macro);
                 }
 
-                return true;
+                return isRenamed;
             }
 
             return false;
@@ -1004,9 +1032,9 @@ namespace obrenix.allinone.devices.MOJO7.View
                 {
                     var act = _viewModel.NewMacroAction(MacroActionType.Mouse, MacroKeyActType.Press, HidKeyMap.MouseButtonToHidKey(MouseInput.MouseButton), "");
                     MacroAction act1 = null;
-                    // Buttons below 4 get a press and a release. Others, such as the tilt codes 7
-                    // and 8, get a press only.
-                    if (MouseInput.MouseButton < 4)
+                    // The click buttons 0 to 4 get a press and a release. The wheel (5, 6) and the
+                    // tilt codes 7 and 8 get a press only.
+                    if (MouseInput.MouseButton < 5)
                     {
                         act1 = _viewModel.NewMacroAction(MacroActionType.Mouse, MacroKeyActType.Release, HidKeyMap.MouseButtonToHidKey(MouseInput.MouseButton), "");
                     }

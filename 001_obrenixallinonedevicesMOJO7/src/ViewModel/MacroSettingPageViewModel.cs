@@ -150,6 +150,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                                 byte[] item1 = new byte[fs.Length];
                                 fs.Read(item1, 0, item1.Length);
                                 MacroItem macro = JsonSerializer.Deserialize<MacroItem>(item1);
+                                // The file it was read from, whatever Path the JSON holds.
+                                macro.Path = file.FullName;
 
                                 var macroItem = new MacroListItem { FolderItem = folderItem };
                                 // Macro rows follow their folder's ChildVisibility, which starts
