@@ -351,6 +351,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 // A Dongle device is created or woken only when no device is
                                 // current, the receiver flag is set and HomePage exists. A current
                                 // USB device therefore blocks it.
+                                var capacity = (lParam.ToInt32() >> 8) * 10;
                                 if (_curDevice == null && tmp_Dongle_Device && DevicesManager.Instance.HomePage != null)
                                 {
                                     Dispatcher.CurrentDispatcher.Invoke(() =>
@@ -385,7 +386,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                         }
                                         // The home page adds the device later, so it gets this
                                         // reading here.
-                                        _curDevice.BatteryCapacity = (lParam.ToInt32() >> 8) * 10;
+                                        _curDevice.BatteryCapacity = capacity;
                                     });
                                     _logger.Debug("Device [MOJO7] via Dongle was connected.");
                                 }
@@ -396,7 +397,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 {
                                     if (item.ConnectType == ConnectType.Dongle)
                                     {
-                                        item.BatteryCapacity = (lParam.ToInt32() >> 8) * 10;
+                                        item.BatteryCapacity = capacity;
                                     }
                                 }
                                 break;
