@@ -366,7 +366,7 @@ namespace obrenix.allinone.controls
                         if (iResult > MaxDpi)
                         {
                             X = MaxDpi;
-                            textBox.Text = X.ToString();
+                            textBox.SetCurrentValue(TextBox.TextProperty, X.ToString());
                         }
                         else
                         {
@@ -388,7 +388,7 @@ namespace obrenix.allinone.controls
                     {
                         // Text that does not parse as an int, such as letters or a number beyond
                         // int range, is replaced with the current X.
-                        textBox.Text = X.ToString();
+                        textBox.SetCurrentValue(TextBox.TextProperty, X.ToString());
                     }
                 }
             }
@@ -416,7 +416,7 @@ namespace obrenix.allinone.controls
                         if (iResult > MaxDpi)
                         {
                             Y = MaxDpi;
-                            textBox.Text = Y.ToString();
+                            textBox.SetCurrentValue(TextBox.TextProperty, Y.ToString());
                         }
                         else
                         {
@@ -434,7 +434,7 @@ namespace obrenix.allinone.controls
                     }
                     else
                     {
-                        textBox.Text = Y.ToString();
+                        textBox.SetCurrentValue(TextBox.TextProperty, Y.ToString());
                     }
                 }
             }

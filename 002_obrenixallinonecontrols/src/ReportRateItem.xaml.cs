@@ -138,6 +138,11 @@ public partial class ReportRateItem : ISelectableControl
             reportRateItem.OnSelected?.Invoke(reportRateItem);
             reportRateItem.TextColor = reportRateItem.IsSelected ? reportRateItem.SelectedTextColor : reportRateItem.DefaultTextColor;
             reportRateItem.DotColor = reportRateItem.IsSelected ? reportRateItem.SelectedTextColor : TRANSPARENT_BRUSH;
+            // The border follows a change that arrives through the data, so a later click on this
+            // item selects it again.
+            if (reportRateItem.EffectBorder.IsSelected != reportRateItem.IsSelected) {
+                reportRateItem.EffectBorder.IsSelected = reportRateItem.IsSelected;
+            }
         }
     }
 

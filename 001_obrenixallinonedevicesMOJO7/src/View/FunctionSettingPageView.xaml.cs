@@ -133,6 +133,9 @@ namespace obrenix.allinone.devices.MOJO7.View
         }
         private async void CustomSlider_MouseUp(object sender, MouseButtonEventArgs e)
         {
+            // Bound to PreviewMouseUp, since the track's repeat buttons mark the mouse-up handled.
+            // The end of a thumb drag (the thumb holds the mouse) is saved by SliderDragCompleted.
+            if (e.OriginalSource is Thumb) return;
             var slider = sender as CustomSlider; 
             // All sliders share this handler, and only the one named AimDpi saves the aim value.
             if(slider != null && slider.Name == "AimDpi")
@@ -182,7 +185,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         if (value > 26000)
                         {
                             _viewModel.AimDpi = 26000;
-                            textBox.Text = _viewModel.AimDpi.ToString();
+                            textBox.SetCurrentValue(TextBox.TextProperty, _viewModel.AimDpi.ToString());
                         }
                         else
                         {
@@ -194,7 +197,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                     {
                         // Text that does not parse, including an empty box, reverts to the stored
                         // value.
-                        textBox.Text = _viewModel.AimDpi.ToString();
+                        textBox.SetCurrentValue(TextBox.TextProperty, _viewModel.AimDpi.ToString());
                     }
                 }
              

@@ -213,8 +213,10 @@ namespace obrenix.allinone.devices.MOJO7.View
         {
             // Only clicks on bare background (the scroll area, a grid or the canvas) clear the
             // selection. Clicks on diagram shapes or labels reach here as other source types and
-            // leave it alone.
-            if (e.OriginalSource is ScrollViewer || e.OriginalSource is Grid || e.OriginalSource is Canvas)
+            // leave it alone, and so do clicks in the function column, whose controls are drawn
+            // on grids too.
+            if ((e.OriginalSource is ScrollViewer || e.OriginalSource is Grid || e.OriginalSource is Canvas)
+                && !FunctionColumn.IsAncestorOf((DependencyObject)e.OriginalSource))
             {
                 UnselectKey();
             }

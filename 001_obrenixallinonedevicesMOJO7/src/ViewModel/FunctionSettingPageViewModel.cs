@@ -201,7 +201,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                             // the previous value is kept.
                             SetProperty(ref _dpiOnOff, ((profile.Sensor.DpiOnOff & (1 << i)) > 0) ? (byte)i : _dpiOnOff, "DpiOnOff");
                         }
-                        SetProperty(ref _centerOffset, profile.Sensor.CenterOffset, "CenterOffset");
+                        // The CenterOffset setter sends nothing; it also moves the centre marker.
+                        CenterOffset = profile.Sensor.CenterOffset;
                         SetProperty(ref _currentDpiLevel, profile.Sensor.CurrentDpiLevel, "CurrentDpiLevel");
                         // This raises "Rate", so the high-rate notice in OnPropertyChanged also
                         // appears when a profile with a high rate is loaded.
