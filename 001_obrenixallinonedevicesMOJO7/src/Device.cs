@@ -226,6 +226,11 @@ namespace obrenix.allinone.devices.MOJO7
         }
 
         /// <summary>
+        /// The application's UI dispatcher; without a WPF Application (tests) the calling thread's.
+        /// </summary>
+        private static Dispatcher UiDispatcher => System.Windows.Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
+
+        /// <summary>
         /// Order matters in this method. The profile list must exist before LoadProfileData indexes
         /// into it. The firmware version must be read before LoadProfileData, because the version
         /// picks the read path there.
@@ -251,9 +256,9 @@ namespace obrenix.allinone.devices.MOJO7
                 Thread.Sleep(10);
             }
 
-            // List changes are made through the dispatcher because this method also writes to the
-            // bound collection.
-            Dispatcher.CurrentDispatcher.Invoke(() =>
+            // List changes are made through the UI's dispatcher because this method, run from a
+            // pool thread, also writes to the bound collection.
+            UiDispatcher.Invoke(() =>
             {
                 _profiles.Clear();
                 foreach (var profile in profiles)
@@ -1138,7 +1143,7 @@ namespace obrenix.allinone.devices.MOJO7
             {
                 var dVersion = new Version(_fwVersion);
                 var uVersion = new Version(fwVersion.Version);
-                Dispatcher.CurrentDispatcher.Invoke(() =>
+                UiDispatcher.Invoke(() =>
                 {
                     IsFwNewUpdate = uVersion > dVersion;
                     DevicesManager.Instance.NewFwChecked();
@@ -1148,7 +1153,7 @@ namespace obrenix.allinone.devices.MOJO7
                     await FwUpdateUtils.Instance.ApplyUpdateAsync(
                         (double progress) =>
                         {
-                            Dispatcher.CurrentDispatcher.Invoke(() =>
+                            UiDispatcher.Invoke(() =>
                             {
                                 // Progress is shown with one decimal, so 42.37 is displayed as
                                 // "42.4".
@@ -1157,7 +1162,7 @@ namespace obrenix.allinone.devices.MOJO7
                         },
                         (bool isSuccess, string msg) =>
                         {
-                            Dispatcher.CurrentDispatcher.Invoke(() =>
+                            UiDispatcher.Invoke(() =>
                             {
                                 // msg is used as a resource key. A missing translation shows as an
                                 // empty string.
@@ -1168,7 +1173,7 @@ namespace obrenix.allinone.devices.MOJO7
                 }
             }
 
-            Dispatcher.CurrentDispatcher.Invoke(() =>
+            UiDispatcher.Invoke(() =>
             {
                 IsFwUpdating = false;
             });

@@ -312,9 +312,10 @@ namespace obrenix.allinone.devices.MOJO7.View
                     {
                         _viewModel.SelectedFolder = folderItem;
                         // A macro selected in another folder is dropped, so no action combines
-                        // this folder with its name.
+                        // this folder with its name, and its recording stops.
                         if (_viewModel.SelectedMacro != null && !folderItem.Equals(_viewModel.SelectedMacro.FolderItem))
                         {
+                            _viewModel.RecordStatus = RecordStatus.Stopping;
                             _viewModel.SelectedMacro.IsSelected = false;
                             _viewModel.SelectedMacro = null;
                             _viewModel.MacroActionListItems = null;

@@ -163,9 +163,13 @@ namespace obrenix.allinone.devices.MOJO7.View
         {
             if (sender.DataContext is ProfileModelItem p)
             {
-                // The edited name reaches the profile before it is saved.
+                // The edited name reaches the profile before it is saved; a refused name leaves
+                // the profile its old one.
+                var name = p.Text;
                 p.Text = sender.Text;
-                return _viewModel.ChangeProfileName(p);
+                if (_viewModel.ChangeProfileName(p)) return true;
+                p.Text = name;
+                return false;
             }
 
             return false;
