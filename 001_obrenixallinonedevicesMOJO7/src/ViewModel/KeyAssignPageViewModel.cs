@@ -212,7 +212,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         private Dictionary<int, IKeyAssignFunctionList> _functionListDic;
         /// <summary>
         /// Each entry holds the button name, the item it replaced and the new item. CancelAction
-        /// pops them newest first. Only a fully successful Save or a change of layer or profile clears it.
+        /// pops them newest first. Only a fully successful Save or a change of layer or profile
+        /// clears it.
         /// </summary>
         private Stack<KeyAssignAction> _assignStack = new Stack<KeyAssignAction>();
         private ObservableCollection<AssignmentItem> _macroKeys = new ObservableCollection<AssignmentItem>();
