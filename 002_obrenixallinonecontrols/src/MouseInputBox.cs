@@ -21,6 +21,7 @@ namespace obrenix.allinone.controls
         {
             _border.Child = _text;
             _border.Background = Brushes.Transparent;
+            _border.SetResourceReference(Border.BorderBrushProperty, "AppTextColor");
             Content = _border;
             Focusable = true;
         }
@@ -60,7 +61,7 @@ namespace obrenix.allinone.controls
         {
             base.OnLostFocus(e);
             IsSelected = false;
-            _border.BorderBrush = null;
+            _border.SetResourceReference(Border.BorderBrushProperty, "AppTextColor");
         }
 
         private void SetButton(int button)

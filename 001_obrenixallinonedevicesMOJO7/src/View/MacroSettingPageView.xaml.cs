@@ -433,9 +433,10 @@ namespace obrenix.allinone.devices.MOJO7.View
                                 device.MacroItems.Remove(item2);
 
                                 // If the selected macro was in this folder, the action list is
-                                // cleared as well.
+                                // cleared as well and its recording stops.
                                 if (_viewModel.SelectedMacro != null && _viewModel.SelectedMacro.Equals(item))
                                 {
+                                    _viewModel.RecordStatus = RecordStatus.Stopping;
                                     _viewModel.SelectedMacro = null;
                                     _viewModel.MacroActionListItems = null;
                                 }
@@ -547,7 +548,8 @@ namespace obrenix.allinone.devices.MOJO7.View
                     }
                 }
 
-                // Cleared last because the steps above read SelectedMacro.
+                // Cleared last because the steps above read SelectedMacro; its recording stops.
+                _viewModel.RecordStatus = RecordStatus.Stopping;
                 _viewModel.SelectedMacro = null;
                 _viewModel.MacroActionListItems = null;
             }
@@ -1157,7 +1159,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         }
                         else
                         {
-                            textBox.Text = _viewModel.CurrMacro.LoopCount.ToString();
+                            textBox.SetCurrentValue(TextBox.TextProperty, _viewModel.CurrMacro.LoopCount.ToString());
                         }
                     }
                 }

@@ -214,9 +214,10 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                         byte[] xs = BitConverter.GetBytes(profile.Sensor.DpiX);
                         byte[] ys = BitConverter.GetBytes(profile.Sensor.DpiY);
                         for (int i = 0; i < _dpiItems.Count; i++) {
+                            // The mode goes first: its change copies X into Y on the page.
+                            _dpiItems[i].IsEnableXYAxis = (profile.Sensor.IsSplitXY & (1 << i)) > 0;
                             _dpiItems[i].Value.X = xs[i] * 200;
                             _dpiItems[i].Value.Y = ys[i] * 200;
-                            _dpiItems[i].IsEnableXYAxis = (profile.Sensor.IsSplitXY & (1 << i)) > 0;
                             // Colours are stored as three bytes per level in R, G, B order,
                             // starting at index i * 3.
                             _dpiItems[i].DpiColor = Color.FromRgb(profile.Sensor.DpiColor[i * 3],
