@@ -1139,10 +1139,9 @@ namespace obrenix.allinone.devices.MOJO7
         {
             var fwVersion = await FwUpdateUtils.Instance
                 .CheckForUpdatesAsync("https://firmware.example/allinone/MMO7+/fwupdate.json");
-            if (fwVersion != null)
+            // A device or published version that does not parse offers no update.
+            if (fwVersion != null && Version.TryParse(_fwVersion, out var dVersion) && Version.TryParse(fwVersion.Version, out var uVersion))
             {
-                var dVersion = new Version(_fwVersion);
-                var uVersion = new Version(fwVersion.Version);
                 UiDispatcher.Invoke(() =>
                 {
                     IsFwNewUpdate = uVersion > dVersion;
@@ -1180,8 +1179,9 @@ namespace obrenix.allinone.devices.MOJO7
         }
 
         /// <summary>
-        /// Once IsOpen is true, no reopen is attempted, even if ConnectType has changed since. A
-        /// ConnectType other than DirectRF or Dongle leaves IsOpen unchanged.
+        /// Once IsOpen is true, no reopen is attempted until Close_FeatureDevice closes the handle,
+        /// even if ConnectType has changed since. A ConnectType other than DirectRF or Dongle
+        /// leaves IsOpen unchanged.
         /// </summary>
         public bool Open_FeatureDevice()
         {
@@ -1224,6 +1224,8 @@ namespace obrenix.allinone.devices.MOJO7
                 }
             }
 
+            // A closed handle is opened again by the next Open_FeatureDevice.
+            IsOpen = !result;
             return result;
         }
         /// <summary>

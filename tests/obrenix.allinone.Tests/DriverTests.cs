@@ -45,6 +45,10 @@ namespace obrenix.allinone.Tests
                 await Task.Delay(50);
             }
             Assert.Equal(3, CurrentProfileId());
+
+            // A closed device opens its handle again on the next driver call.
+            device.Close();
+            Assert.False(device.IsOpen);
         }
 
         [Fact]

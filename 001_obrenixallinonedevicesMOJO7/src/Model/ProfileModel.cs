@@ -310,6 +310,10 @@ namespace obrenix.allinone.devices.MOJO7.Model
                 {
                     return 1;
                 }
+                else if (x.ProfileId == y.ProfileId)
+                {
+                    return 0;
+                }
                 else
                 {
                     return -1;

@@ -247,11 +247,12 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                     _curDevice.OnClosed += OnClosed;
                                     _curDevice.OnSleep += OnSleep;
                                     // LoadData runs off this thread, and OnDataLoaded clears
-                                    // IsLoading when it finishes. The lambda reads the _curDevice
-                                    // field when it runs, not the value at this point.
+                                    // IsLoading when it finishes. The lambda loads this device,
+                                    // even if _curDevice has changed by the time it runs.
+                                    var device = _curDevice;
                                     Task.Run(() =>
                                     {
-                                        _curDevice.LoadData();
+                                        device.LoadData();
                                     });
                                     if (DevicesManager.Instance.HomePage != null)
                                     {
@@ -332,6 +333,14 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                     }
                                 }
                             }
+                            else if (_sleepDevice != null)
+                            {
+                                // A device asleep when the receiver goes is closed, so a new
+                                // receiver gets a fresh device.
+                                DevicesManager.Instance.DeviceRemove(_sleepDevice);
+                                _sleepDevice.Close();
+                                _sleepDevice = null;
+                            }
                             tmp_Dongle_Device = false;
                             _logger.Debug("Device [MOJO7] via Dongle was pull out.");
                         }
@@ -375,9 +384,10 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                             _curDevice.OnDataLoaded += OnDataLoaded;
                                             _curDevice.OnClosed += OnClosed;
                                             _curDevice.OnSleep += OnSleep;
+                                            var device = _curDevice;
                                             Task.Run(() =>
                                             {
-                                                _curDevice.LoadData();
+                                                device.LoadData();
                                             });
                                             if (DevicesManager.Instance.HomePage != null)
                                             {

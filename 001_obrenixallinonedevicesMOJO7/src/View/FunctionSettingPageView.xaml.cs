@@ -125,7 +125,7 @@ namespace obrenix.allinone.devices.MOJO7.View
             {
                 UseShellExecute = true
             };
-            var pro = new Process
+            using var pro = new Process
             {
                 StartInfo = start
             };

@@ -150,7 +150,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         // The high word of wParam is the signed wheel delta, and the short cast
                         // keeps its sign. 0xFF88 becomes -120 (tilt left), and 120 means tilt
                         // right.
-                        var val = (short)((wParam.ToInt32() >> 16) & 0xffff);
+                        var val = (short)((wParam.ToInt64() >> 16) & 0xffff);
                         if (MouseEvent.IsChecked.HasValue)
                         {
                             if (MouseEvent.IsChecked.Value)
@@ -447,6 +447,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                     // SelectedFolder is cleared last because the loop above looks up MacroItems
                     // with it.
                     _viewModel.MacroListItems.Remove(_viewModel.SelectedFolder);
+                    _viewModel.MacroItems.Remove(_viewModel.SelectedFolder);
                     _viewModel.SelectedFolder = null;
                 }
             }

@@ -37,6 +37,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         private byte _rate = 0;
 
         private bool _isValueSaved = true;
+        // Save and SaveRate run one at a time: each writes the profile file, and Save the sensor data.
+        private readonly SemaphoreSlim _saveLock = new SemaphoreSlim(1, 1);
 
         public byte Lift {
             get => _lift;
@@ -218,6 +220,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                             _dpiItems[i].IsEnableXYAxis = (profile.Sensor.IsSplitXY & (1 << i)) > 0;
                             _dpiItems[i].Value.X = xs[i] * 200;
                             _dpiItems[i].Value.Y = ys[i] * 200;
+                            // The loaded level is what is saved, so its mode change is no edit.
+                            _dpiItems[i].IsValueSaved = true;
                             // Colours are stored as three bytes per level in R, G, B order,
                             // starting at index i * 3.
                             _dpiItems[i].DpiColor = Color.FromRgb(profile.Sensor.DpiColor[i * 3],
@@ -225,9 +229,9 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                 profile.Sensor.DpiColor[i * 3 + 2]);
                             _dpiItems[i].IsSelected = false;
                         }
-                        // A stored level above the item count is reset to level 1 before it is
-                        // used as a 1-based index.
-                        if (_currentDpiLevel > _dpiItems.Count) 
+                        // A stored level of 0 or above the item count is reset to level 1 before
+                        // it is used as a 1-based index.
+                        if (_currentDpiLevel == 0 || _currentDpiLevel > _dpiItems.Count)
                             _currentDpiLevel = 1;
                         SetProperty(ref _selectDpiItem, _dpiItems[_currentDpiLevel - 1], "SelectDpiItem");
                         _dpiItems[_currentDpiLevel - 1].IsSelected = true;
@@ -242,92 +246,98 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
             if (_device == null) return false;
             bool ret = false;
 
-            if (Device is Device device && device.CurProfile is ProfileModelItem item) {
-                if (item.Value is ProfileModel profile && profile.Sensor != null) {
-                    profile.Sensor.Lift = Lift;
-                    // Angle snapping is stored as 0x11 when on and 0x01 when off. Refresh treats
-                    // only 0x11 as on.
-                    profile.Sensor.AngleSnap = AngleSnap ? (byte)0x11 : (byte)0x01;
+            await _saveLock.WaitAsync();
+            try {
+                if (Device is Device device && device.CurProfile is ProfileModelItem item) {
+                    if (item.Value is ProfileModel profile && profile.Sensor != null) {
+                        profile.Sensor.Lift = Lift;
+                        // Angle snapping is stored as 0x11 when on and 0x01 when off. Refresh treats
+                        // only 0x11 as on.
+                        profile.Sensor.AngleSnap = AngleSnap ? (byte)0x11 : (byte)0x01;
 
-                    profile.Sensor.DpiOnOff = 0;
-                    // DpiOnOff holds the index of the last enabled level, and levels 0 through
-                    // that index are switched on. For example, 2 gives the mask 0b0111.
-                    for (int i = 0; i <= _dpiOnOff; i++) {
-                        profile.Sensor.DpiOnOff |= (byte)(1 << i);
-                    }
-                    profile.Sensor.CenterOffset = CenterOffset;
-                    profile.Sensor.CurrentDpiLevel = CurrentDpiLevel;
-
-                    // BitConverter.ToUInt64 needs eight bytes. Only the first four are filled, so
-                    // the upper four are sent as zero.
-                    byte[] xs = new byte[8], ys = new byte[8];
-                    profile.Sensor.IsSplitXY = 0;
-                    for (int i = 0; i < _dpiItems.Count; i++) {
-                        // Rounds down to a multiple of 200 with a floor of 200, because the device
-                        // stores each level as a count of 200-DPI steps. For example, 1750 becomes
-                        // 1600 and 150 becomes 200. The rounded value is written back so the UI
-                        // shows what was sent.
-                        int x = Math.Max(_dpiItems[i].Value.X % 200 == 0 ? _dpiItems[i].Value.X : _dpiItems[i].Value.X - (_dpiItems[i].Value.X % 200), 200);
-                        int y = Math.Max(_dpiItems[i].Value.Y % 200 == 0 ? _dpiItems[i].Value.Y : _dpiItems[i].Value.Y - (_dpiItems[i].Value.Y % 200), 200);
-                        _dpiItems[i].Value.X = x;
-                        _dpiItems[i].Value.Y = y;
-                        xs[i] = (byte)(x / 200);
-                        // When X/Y split is off for this level, Y is sent equal to X and the
-                        // separate Y value is ignored.
-                        ys[i] = (byte)(_dpiItems[i].IsEnableXYAxis ? y / 200 : x / 200);
-                        if (_dpiItems[i].IsEnableXYAxis) {
-                            profile.Sensor.IsSplitXY |= (byte)(1 << i);
+                        profile.Sensor.DpiOnOff = 0;
+                        // DpiOnOff holds the index of the last enabled level, and levels 0 through
+                        // that index are switched on. For example, 2 gives the mask 0b0111.
+                        for (int i = 0; i <= _dpiOnOff; i++) {
+                            profile.Sensor.DpiOnOff |= (byte)(1 << i);
                         }
-                        profile.Sensor.DpiColor[i * 3] = _dpiItems[i].DpiColor.R;
-                        profile.Sensor.DpiColor[i * 3 + 1] = _dpiItems[i].DpiColor.G;
-                        profile.Sensor.DpiColor[i * 3 + 2] = _dpiItems[i].DpiColor.B;
-                        _dpiItems[i].IsValueSaved = true;
-                    }
+                        profile.Sensor.CenterOffset = CenterOffset;
+                        profile.Sensor.CurrentDpiLevel = CurrentDpiLevel;
 
-                    profile.Sensor.DpiX = BitConverter.ToUInt64(xs);
-                    profile.Sensor.DpiY = BitConverter.ToUInt64(ys);
+                        // BitConverter.ToUInt64 needs eight bytes. Only the first four are filled, so
+                        // the upper four are sent as zero.
+                        byte[] xs = new byte[8], ys = new byte[8];
+                        profile.Sensor.IsSplitXY = 0;
+                        for (int i = 0; i < _dpiItems.Count; i++) {
+                            // Rounds down to a multiple of 200 with a floor of 200, because the device
+                            // stores each level as a count of 200-DPI steps. For example, 1750 becomes
+                            // 1600 and 150 becomes 200. The rounded value is written back so the UI
+                            // shows what was sent.
+                            int x = Math.Max(_dpiItems[i].Value.X % 200 == 0 ? _dpiItems[i].Value.X : _dpiItems[i].Value.X - (_dpiItems[i].Value.X % 200), 200);
+                            int y = Math.Max(_dpiItems[i].Value.Y % 200 == 0 ? _dpiItems[i].Value.Y : _dpiItems[i].Value.Y - (_dpiItems[i].Value.Y % 200), 200);
+                            _dpiItems[i].Value.X = x;
+                            _dpiItems[i].Value.Y = y;
+                            xs[i] = (byte)(x / 200);
+                            // When X/Y split is off for this level, Y is sent equal to X and the
+                            // separate Y value is ignored.
+                            ys[i] = (byte)(_dpiItems[i].IsEnableXYAxis ? y / 200 : x / 200);
+                            if (_dpiItems[i].IsEnableXYAxis) {
+                                profile.Sensor.IsSplitXY |= (byte)(1 << i);
+                            }
+                            profile.Sensor.DpiColor[i * 3] = _dpiItems[i].DpiColor.R;
+                            profile.Sensor.DpiColor[i * 3 + 1] = _dpiItems[i].DpiColor.G;
+                            profile.Sensor.DpiColor[i * 3 + 2] = _dpiItems[i].DpiColor.B;
+                            _dpiItems[i].IsValueSaved = true;
+                        }
 
-                    //构建传输结构体数据
-                    DriverApi.SENSOR obj = profile.Sensor.ToStruct(profile.ProfileId);
-                    IntPtr senSocket_data = Marshal.AllocHGlobal(Marshal.SizeOf(obj));
-                    try {
-                        // A token passed to Task.Run only stops work that has not started. A send
-                        // already running is not cut off after 10 seconds.
-                        using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10))) {
-                            await Task.Run(() => {
-                                device.IsLoading = true;
-                                if (_device.Open_FeatureDevice()) {
-                                    Marshal.StructureToPtr(obj, senSocket_data, true);
-                                    int ret_1 = _device.SendSensorSetting(senSocket_data, 48u);
-                                    _logger.Info($"Set sensor result [{ret_1}].");
-                                    profile.SaveToFile();
-                                    // The result is true only when the device was opened and the
-                                    // send returned 1.
-                                    ret = ret_1 == 1;
+                        profile.Sensor.DpiX = BitConverter.ToUInt64(xs);
+                        profile.Sensor.DpiY = BitConverter.ToUInt64(ys);
 
-                                }
-                            }, cts.Token).ContinueWith(p => {
-                                if (p.IsFaulted) {
-                                    for (Exception? ex = p.Exception; ex != null; ex = ex.InnerException) {
-                                        _logger.Error(ex);
+                        //构建传输结构体数据
+                        DriverApi.SENSOR obj = profile.Sensor.ToStruct(profile.ProfileId);
+                        IntPtr senSocket_data = Marshal.AllocHGlobal(Marshal.SizeOf(obj));
+                        try {
+                            // A token passed to Task.Run only stops work that has not started. A send
+                            // already running is not cut off after 10 seconds.
+                            using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10))) {
+                                await Task.Run(() => {
+                                    device.IsLoading = true;
+                                    if (_device.Open_FeatureDevice()) {
+                                        Marshal.StructureToPtr(obj, senSocket_data, true);
+                                        int ret_1 = _device.SendSensorSetting(senSocket_data, 48u);
+                                        _logger.Info($"Set sensor result [{ret_1}].");
+                                        profile.SaveToFile();
+                                        // The result is true only when the device was opened and the
+                                        // send returned 1.
+                                        ret = ret_1 == 1;
+
                                     }
-                                }
-                                device.IsLoading = false;
-                            });
+                                }, cts.Token).ContinueWith(p => {
+                                    if (p.IsFaulted) {
+                                        for (Exception? ex = p.Exception; ex != null; ex = ex.InnerException) {
+                                            _logger.Error(ex);
+                                        }
+                                    }
+                                    device.IsLoading = false;
+                                });
+                            }
                         }
-                    }
-                    catch (Exception ex) {
-                        ret = false;
-                        _logger.Error(ex.Message);
-                        _logger.Error(ex.StackTrace);
-                        _logger.Debug($"Set sensor error [{ex.Message}].");
-                    }
-                    finally {
-                        // This is freed only after the awaited send and its continuation finish,
-                        // so the device call never reads released memory.
-                        Marshal.FreeHGlobal(senSocket_data);
+                        catch (Exception ex) {
+                            ret = false;
+                            _logger.Error(ex.Message);
+                            _logger.Error(ex.StackTrace);
+                            _logger.Debug($"Set sensor error [{ex.Message}].");
+                        }
+                        finally {
+                            // This is freed only after the awaited send and its continuation finish,
+                            // so the device call never reads released memory.
+                            Marshal.FreeHGlobal(senSocket_data);
+                        }
                     }
                 }
+            }
+            finally {
+                _saveLock.Release();
             }
 
             return ret;
@@ -336,43 +346,49 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         public async Task<bool> SaveRate() {
             if (_device == null) return false;
             bool ret = false;
-            if (Device is Device device && device.CurProfile is ProfileModelItem item) {
-                if (item.Value is ProfileModel profile && profile.Rate != null) {
-                    profile.Rate.HZ = (DriverApi.RATE_ENUM)Rate;
-                    DriverApi.RATE obj = profile.Rate.ToStruct(profile.ProfileId);
-                    IntPtr data = Marshal.AllocHGlobal(Marshal.SizeOf(obj));
-                    try {
-                        using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10))) {
-                            await Task.Run(() => {
-                                device.IsLoading = true;
-                                if (_device.Open_FeatureDevice()) {
-                                    Marshal.StructureToPtr(obj, data, true);
-                                    int ret_1 = _device.SendPRate(data, 2u);
-                                    _logger.Info($"Set rate result [{ret_1}].");
-                                    profile.SaveToFile();
-                                    ret = ret_1 == 1;
-                                }
-                            }, cts.Token).ContinueWith(p => {
-                                if (p.IsFaulted) {
-                                    for (Exception? ex = p.Exception; ex != null; ex = ex.InnerException) {
-                                        _logger.Error(ex);
+            await _saveLock.WaitAsync();
+            try {
+                if (Device is Device device && device.CurProfile is ProfileModelItem item) {
+                    if (item.Value is ProfileModel profile && profile.Rate != null) {
+                        profile.Rate.HZ = (DriverApi.RATE_ENUM)Rate;
+                        DriverApi.RATE obj = profile.Rate.ToStruct(profile.ProfileId);
+                        IntPtr data = Marshal.AllocHGlobal(Marshal.SizeOf(obj));
+                        try {
+                            using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10))) {
+                                await Task.Run(() => {
+                                    device.IsLoading = true;
+                                    if (_device.Open_FeatureDevice()) {
+                                        Marshal.StructureToPtr(obj, data, true);
+                                        int ret_1 = _device.SendPRate(data, 2u);
+                                        _logger.Info($"Set rate result [{ret_1}].");
+                                        profile.SaveToFile();
+                                        ret = ret_1 == 1;
                                     }
-                                }
-                                device.IsLoading = false;
-                            });
+                                }, cts.Token).ContinueWith(p => {
+                                    if (p.IsFaulted) {
+                                        for (Exception? ex = p.Exception; ex != null; ex = ex.InnerException) {
+                                            _logger.Error(ex);
+                                        }
+                                    }
+                                    device.IsLoading = false;
+                                });
+                            }
                         }
-                    }
-                    catch (Exception ex) {
-                        ret = false;
-                        _logger.Error(ex.Message);
-                        _logger.Error(ex.StackTrace);
-                        _logger.Debug($"Set rate error [{ex.Message}].");
-                    }
-                    finally {
-                        Marshal.FreeHGlobal(data);
-                    }
+                        catch (Exception ex) {
+                            ret = false;
+                            _logger.Error(ex.Message);
+                            _logger.Error(ex.StackTrace);
+                            _logger.Debug($"Set rate error [{ex.Message}].");
+                        }
+                        finally {
+                            Marshal.FreeHGlobal(data);
+                        }
 
+                    }
                 }
+            }
+            finally {
+                _saveLock.Release();
             }
             return ret;
         }
@@ -408,6 +424,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                     if (!isNeedSend)
                         return true;
                     IntPtr keys_data = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DriverApi.KEYS)));
+                    bool ret = false;
                     try {
                         using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(20))) {
                             await Task.Run(async () => {
@@ -420,16 +437,18 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                     DriverApi.KEYS obj = profile.Keys[LayoutType.Normal].ToStruct(profile.ProfileId);
                                     DriverApi.KEYS keys_fn = profile.Keys[LayoutType.Fn].ToStruct(profile.ProfileId);
                                     Marshal.StructureToPtr(obj, keys_data, true);
-                                    _device.SendKeys(keys_data, (uint)91);
+                                    // The result is true only when the device was opened and every
+                                    // send returned 1.
+                                    ret = _device.SendKeys(keys_data, (uint)91) == 1;
                                     if(_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
-                                    _device.SendKeys(keys_data, (uint)91);
+                                    ret &= _device.SendKeys(keys_data, (uint)91) == 1;
                                     if (_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
                                     Marshal.StructureToPtr(keys_fn, keys_data, true);
-                                    _device.SendKeys_Fn(keys_data, (uint)91);
+                                    ret &= _device.SendKeys_Fn(keys_data, (uint)91) == 1;
                                     if (_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
@@ -452,6 +471,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                     finally {
                         Marshal.FreeHGlobal(keys_data);
                     }
+                    return ret;
                 }
             }
             return true;
@@ -468,7 +488,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                 if (item.Index == level - 1) {
                     SelectDpiItem = item;
                     item.IsSelected = true;
-                    break;
+                    continue;
                 }
                 item.IsSelected = false;
             }

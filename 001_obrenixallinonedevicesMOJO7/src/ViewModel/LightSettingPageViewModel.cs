@@ -171,7 +171,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                 device.ProfileChanged += OnProfileChanged;
             }
             // Entries must stay in this order, because the language handler renames them by
-            // position 0 to 4.
+            // position 0 to 4. The list is emptied first, so a second run does not append them again.
+            LightModeData.Clear();
             LightModeData.AddRange(new[] {
                 new LightModeItem(0,0x00,LanguangeManager.Instance.GetString(CLOSE)),
                 new LightModeItem(1,0x01,LanguangeManager.Instance.GetString(LIGHT)),

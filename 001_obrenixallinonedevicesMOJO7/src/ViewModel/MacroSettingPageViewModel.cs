@@ -362,8 +362,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         }
         /// <summary>
         /// Copies a macro file into the folder under a free name and returns the stored macro.
-        /// Returns null if the file is missing, holds null, or its name would place it outside the
-        /// folder.
+        /// Returns null if the file is missing, holds null, can't be read or written, or its name
+        /// would place it outside the folder.
         /// </summary>
         public MacroItem ImportMacro(string path, string folder)
         {
@@ -413,7 +413,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                     }
                 }
             }
-            catch (Exception ex) { _logger.Error(ex); }
+            catch (Exception ex) { _logger.Error(ex); macro = null; }
             return macro;
         }
         /// <summary>
@@ -438,10 +438,13 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             {
                 try
                 {
-                    File.Delete(_path);
+                    // Written in full beside the file first, so a failed write keeps the saved
+                    // macro.
                     item.Path = _path;
                     string json = JsonSerializer.Serialize(item, new JsonSerializerOptions { WriteIndented = true });
-                    File.WriteAllBytes(_path, Encoding.UTF8.GetBytes(json));
+                    File.WriteAllBytes(_path + ".tmp", Encoding.UTF8.GetBytes(json));
+                    File.Delete(_path);
+                    File.Move(_path + ".tmp", _path);
                     return true;
                 }
                 catch (UnauthorizedAccessException ex) { _logger.Error($"权限不足: {ex.Message}"); }

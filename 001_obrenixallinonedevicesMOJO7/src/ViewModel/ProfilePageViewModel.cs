@@ -174,7 +174,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         {
             // Tries "<Profile> 1", "<Profile> 2" and so on until a name no existing Text uses.
             // With 1 and 2 taken, the new profile is 3. The file is saved before the item is
-            // added.
+            // added. Without a device, null is returned.
             int i = 0;
             ProfileModelItem? p = null;
             do
@@ -205,7 +205,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                     _logger.Error(x);
                     break;
                 }
-            } while (p == null);
+            } while (p == null && Device is Device);
 
             if (p != null)
             {
@@ -389,7 +389,9 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             {
                 if (p.IsFaulted)
                 {
-                    var e = p.Exception;
+                    // The error is logged and the loading mark cleared; the list stays as it was.
+                    _logger.Error(p.Exception);
+                    dispatcher.Invoke(() => IsProgramsLoading = false);
                 }
                 else
                 {
