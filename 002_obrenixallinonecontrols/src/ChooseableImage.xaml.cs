@@ -107,6 +107,9 @@ namespace obrenix.allinone.controls
         protected override void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
+            // A finger's tap is taken by the touch handlers; the mouse events it is promoted to
+            // are skipped.
+            if (e.StylusDevice?.TabletDevice.Type == System.Windows.Input.TabletDeviceType.Touch) return;
             this.IsChoosed = true;
             // The setter raises nothing for true, so the press reports the selection itself. A
             // second press on a tile that is already chosen reports true again.
@@ -116,6 +119,7 @@ namespace obrenix.allinone.controls
         protected override void OnMouseLeftButtonUp(System.Windows.Input.MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
+            if (e.StylusDevice?.TabletDevice.Type == System.Windows.Input.TabletDeviceType.Touch) return;
             // This is raised on any left-button release over the tile, whether or not the press
             // began here.
             this.OnClick?.Invoke(this);

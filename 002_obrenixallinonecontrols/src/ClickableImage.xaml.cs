@@ -111,6 +111,9 @@ namespace obrenix.allinone.controls
         protected override void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
+            // A finger's tap is taken by the touch handlers; the mouse events it is promoted to
+            // are skipped.
+            if (e.StylusDevice?.TabletDevice.Type == System.Windows.Input.TabletDeviceType.Touch) return;
             this.IsPressing = true;
             this.OnPressing?.Invoke(this, true);
         }
@@ -118,6 +121,7 @@ namespace obrenix.allinone.controls
         protected override void OnMouseLeftButtonUp(System.Windows.Input.MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
+            if (e.StylusDevice?.TabletDevice.Type == System.Windows.Input.TabletDeviceType.Touch) return;
             // OnClick runs before the press is cleared, so its handlers still see IsPressing as
             // true.
             this.OnClick?.Invoke(this);

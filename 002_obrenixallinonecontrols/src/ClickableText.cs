@@ -51,9 +51,12 @@ namespace obrenix.allinone.controls
         {
             base.OnMouseLeftButtonUp(e);
             // OnClick runs before the press is cleared, so its handlers still see IsPressing as
-            // true. A press stays set after the pointer leaves and is cleared only by a release
-            // over the text.
-            this.OnClick?.Invoke(this);
+            // true; a release with no press on the text is no click. A press stays set after the
+            // pointer leaves and is cleared only by a release over the text.
+            if (this.IsPressing)
+            {
+                this.OnClick?.Invoke(this);
+            }
             this.IsPressing = false;
             this.OnPressing?.Invoke(this, false);
         }

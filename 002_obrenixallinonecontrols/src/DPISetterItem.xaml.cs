@@ -271,6 +271,8 @@ namespace obrenix.allinone.controls
         /// <summary>
         /// The snapshot is taken with the old mode before Y is overwritten, so the previous Y is
         /// kept for rollback. Switching mode always copies X into Y, e.g. 800/1600 becomes 800/800.
+        /// A switch on a shown item is an edit: it marks the item unsaved, so it is reported and
+        /// RollbackValue can undo it.
         /// </summary>
         private static void OnIsEnableXYAxisChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -280,6 +282,10 @@ namespace obrenix.allinone.controls
                 item.TempValueSave((bool)e.OldValue);
             }
             item.Y = item.X;
+            if (item.IsLoaded)
+            {
+                item.IsValueSaved = false;
+            }
             item.OnDpiValueChanged?.Invoke(item.DataContext);
         }
 
@@ -299,7 +305,7 @@ namespace obrenix.allinone.controls
         {
             if (IsEnabled)
             {
-                TextColor = flag ? HoverTextColor : DefaultTextColor;
+                TextColor = IsSelected ? SelectedTextColor : flag ? HoverTextColor : DefaultTextColor;
                 IsHover = flag;
             }
         }
@@ -311,14 +317,15 @@ namespace obrenix.allinone.controls
 
         /// <summary>
         /// Acts only on unsaved edits: it restores the snapshot, then marks the values saved again.
+        /// The mode goes first, because its change copies X into Y.
         /// </summary>
         public void RollbackValue()
         {
             if (!IsValueSaved)
             {
+                IsEnableXYAxis = this._tmp_XY;
                 X = this._tmp_X;
                 Y = this._tmp_Y;
-                IsEnableXYAxis = this._tmp_XY;
                 IsValueSaved = true;
             }
         }

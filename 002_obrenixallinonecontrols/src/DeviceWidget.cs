@@ -262,6 +262,8 @@ public partial class DeviceWidget : UserControl
 	protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
 	{
 		base.OnMouseLeftButtonUp(e);
+		// A finger's tap is taken by OnTouchUp; the mouse release it is promoted to is skipped.
+		if (e.StylusDevice?.TabletDevice.Type == TabletDeviceType.Touch) return;
 		this.OnClick?.Invoke(this);
 	}
 

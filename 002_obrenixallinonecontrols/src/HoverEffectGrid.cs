@@ -25,9 +25,15 @@ namespace obrenix.allinone.controls
         public HoverEffectGrid()
         {
             // Goes through the DefaultTextSize getter, so FontSize starts at 14 unless
-            // DefaultTextSize was already given another value.
+            // DefaultTextSize was already given another value. Values given in markup are applied
+            // on Loaded.
             Foreground = DefaultTextColor;
             FontSize = DefaultTextSize;
+            Loaded += (_, _) =>
+            {
+                Foreground = DefaultTextColor;
+                FontSize = DefaultTextSize;
+            };
         }
 
         /// <summary>

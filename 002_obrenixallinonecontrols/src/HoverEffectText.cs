@@ -37,6 +37,7 @@ namespace obrenix.allinone.controls
             // Any TextColor given in markup is replaced here, and again whenever Loaded fires.
             TextColor = DefaultTextColor;
             Foreground = TextColor;
+            FontSize = DefaultTextSize;
         }
 
         public bool IsHover

@@ -59,6 +59,8 @@ namespace obrenix.allinone.controls
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
+            // A finger's tap is taken by OnTouchUp; the mouse release it is promoted to is skipped.
+            if (e.StylusDevice?.TabletDevice.Type == TabletDeviceType.Touch) return;
             if (!IsSelected)
             {
                 Select();

@@ -198,6 +198,9 @@ public partial class MacroListFolderItem : UserControl, ISelectableControl, IHov
     {
         base.OnMouseDown(e);
         if (!IsEnabled) return;
+        // A finger's tap is taken by OnTouchDown; the mouse press it is promoted to is skipped
+        // here, while its release still selects the row through the border.
+        if (e.StylusDevice?.TabletDevice.Type == TabletDeviceType.Touch) return;
         // Pressing on the name starts a rename. Pressing anywhere else in the row toggles the
         // children and raises OnClick.
         if (e.OriginalSource is ClickableText)
@@ -331,6 +334,7 @@ public partial class MacroListFolderItem : UserControl, ISelectableControl, IHov
             : control.IsHover
                 ? control.HoverTextColor
                 : control.DefaultTextColor;
+        control.SetFolderImageEffect();
         // The border's OnSelected sets IsSelected again through Select, so this is written only
         // when different, which stops that loop.
         if (control.EffectBorder.IsSelected != control.IsSelected)

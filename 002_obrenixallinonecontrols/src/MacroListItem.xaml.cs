@@ -164,6 +164,9 @@ public partial class MacroListItem : UserControl, ISelectableControl, IHoverable
     {
         base.OnMouseDown(e);
         if (!IsEnabled) return;
+        // A finger's tap is taken by OnTouchDown; the mouse press it is promoted to is skipped
+        // here, while its release still selects the row through the border.
+        if (e.StylusDevice?.TabletDevice.Type == TabletDeviceType.Touch) return;
         // Every press raises OnClick; a rename starts only through the name's own click handler.
         OnClick?.Invoke(this);
     }

@@ -80,7 +80,7 @@ namespace obrenix.allinone.controls
                 new PropertyMetadata(null));
 
         public static readonly DependencyProperty HoverBackgroundProperty =
-            DependencyProperty.Register("HoverBackground",
+            DependencyProperty.Register(nameof(HoverBorderBrush),
                 typeof(SolidColorBrush),
                 typeof(ProfileCard),
                 new PropertyMetadata(null));
@@ -435,7 +435,7 @@ namespace obrenix.allinone.controls
             base.OnTouchEnter(e);
             if (IsSelectable)
             {
-                TextColor = IsSelected ? HoverTextColor : DefaultTextColor;
+                TextColor = HoverTextColor;
                 OnBoardImagePath = ONBOARD_SELECTED_IMAGE_PATH;
                 LinkedImagePath = LINKED_DEFAULT_IMAGE_PATH;
                 ExportImagePath = EXPORT_SELECTED_IMAGE_PATH;

@@ -195,10 +195,9 @@ public partial class RecordButton : IHoverableControl
     }
 
     public void GridPressStatusChanged(ClickEffectGrid sender, Boolean isPressing) {
-        // The pressed size comes from the constant and the released size comes from
-        // DefaultTextSize. For example, with DefaultTextSize 18 the text is 12 while pressed and
-        // 18 after release.
-        FontSize = isPressing ? DEFAULT_FONT_SIZE - 2 : DefaultTextSize;
+        // The text is 2 smaller while pressed. For example, with DefaultTextSize 18 the text is 16
+        // while pressed and 18 after release.
+        FontSize = isPressing ? DefaultTextSize - 2 : DefaultTextSize;
         Triangle.TriangleWidth = isPressing ? DEFAULT_TRIANGLE_WIDTH - 2 : DEFAULT_TRIANGLE_WIDTH;
         Triangle.TriangleHeigth = isPressing ? DEFAULT_TRIANGLE_HEIGTH - 2 : DEFAULT_TRIANGLE_HEIGTH;
         Triangle.VertexPoint = isPressing ? new Point(VERTEX_POINT.X - 1, VERTEX_POINT.Y - 1) : VERTEX_POINT;

@@ -151,7 +151,7 @@ public partial class ReportRateItem : ISelectableControl
     /// </summary>
     public void SetHover(Boolean flag) {
         if (IsEnabled) {
-            TextColor = flag ? HoverTextColor : DefaultTextColor;
+            TextColor = IsSelected ? SelectedTextColor : flag ? HoverTextColor : DefaultTextColor;
             IsHover = flag;
         }
     }
