@@ -83,15 +83,16 @@ namespace obrenix.allinone.model
             {
                 try
                 {
-                    // The file is deleted, then written again in full. Any error is logged and
-                    // gives false.
-                    File.Delete(Path);
-
+                    // The new content is written in full beside the file, which is then deleted and
+                    // replaced by it, so a failed write keeps the saved macro. Any error is logged
+                    // and gives false.
                     var json = JsonSerializer.Serialize(this, new JsonSerializerOptions()
                     {
                         WriteIndented = true
                     });
-                    File.WriteAllBytes(Path, Encoding.UTF8.GetBytes(json));
+                    File.WriteAllBytes(Path + ".tmp", Encoding.UTF8.GetBytes(json));
+                    File.Delete(Path);
+                    File.Move(Path + ".tmp", Path);
                     return true;
                 }
                 catch (UnauthorizedAccessException ex)

@@ -133,6 +133,12 @@ namespace obrenix.allinone.Tests
             Assert.Equal("Macro 1", loaded.Text);
             Assert.Equal(HidKey.key_a, Assert.Single(loaded.Value).Key);
             Assert.Equal(3, loaded.Value[0].Delay);
+
+            // A macro read from a file with no step list can't be written; the saved file stays.
+            var noSteps = JsonSerializer.Deserialize<MacroItem>("{\"Text\":\"Macro 1\"}")!;
+            noSteps.Path = path;
+            noSteps.LoopCount = 5;
+            Assert.Equal(4, JsonSerializer.Deserialize<MacroItem>(File.ReadAllText(path))!.LoopCount);
         }
     }
 }

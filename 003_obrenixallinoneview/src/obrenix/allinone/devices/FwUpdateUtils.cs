@@ -133,7 +133,7 @@ namespace obrenix.allinone.devices
                                 });
                                 if (process != null)
                                 {
-                                    process.WaitForExit();
+                                    await process.WaitForExitAsync();
                                 }
                             }
                             else
