@@ -15,10 +15,10 @@ namespace obrenix.allinone.devices.MOJO7.Api
         /// These are bit flags and combine with OR. For example, CTRL | ALT = 5 and CTRL | SHIFT |
         /// ALT | WIN = 15.
         /// </summary>
-        public const byte CTRL = (byte)1;
-        public const byte SHIFT = (byte)2;
-        public const byte ALT = (byte)4;
-        public const byte WIN = (byte)8;
+        public const byte CTRL = 1;
+        public const byte SHIFT = 2;
+        public const byte ALT = 4;
+        public const byte WIN = 8;
 
         /// <summary>
         /// This path is relative, so the DLL must ship in this subfolder of the application output.

@@ -76,7 +76,7 @@ namespace obrenix.allinone.devices.MOJO7.Model
                             // MacroItem.Text must not be null. The name is cut to 20 UTF-8 bytes,
                             // which can split a multi-byte character, and any remaining bytes stay
                             // zero.
-                            var datarray = Encoding.UTF8.GetBytes(MacroItem.Text);
+                            var nameBytes = Encoding.UTF8.GetBytes(MacroItem.Text);
                             // Each record takes its slot from ListIndex by position, or 0 when the
                             // list is missing or too short. The link entry reads the next position
                             // the same way.
@@ -90,7 +90,7 @@ namespace obrenix.allinone.devices.MOJO7.Model
                                 MacroName = new byte[20]
                             };
 
-                            System.Array.Copy(datarray, 0, macros.MacroName, 0, datarray.Length > 20 ? 20 : datarray.Length);
+                            System.Array.Copy(nameBytes, 0, macros.MacroName, 0, nameBytes.Length > 20 ? 20 : nameBytes.Length);
 
                             if (loop < macro.Value.Count - 1)
                             {

@@ -148,8 +148,8 @@ namespace obrenix.allinone.devices.MOJO7.Model
                         {
                             // Serializes the public properties. LinkedProgramInfo goes through its
                             // converter, and GetMacroButton is a method so it is not written.
-                            var _temp = new JsonSerializerOptions() { WriteIndented = true };
-                            var json = System.Text.Encoding.UTF8.GetBytes(JsonSerializer.Serialize(this, _temp));
+                            var options = new JsonSerializerOptions() { WriteIndented = true };
+                            var json = System.Text.Encoding.UTF8.GetBytes(JsonSerializer.Serialize(this, options));
                             fs.Write(json, 0, json.Length);
                         }
                         catch (Exception ex)
@@ -194,8 +194,8 @@ namespace obrenix.allinone.devices.MOJO7.Model
                 {
                     try
                     {
-                        var _temp = new JsonSerializerOptions() { WriteIndented = true };
-                        var json = System.Text.Encoding.UTF8.GetBytes(JsonSerializer.Serialize(this, _temp));
+                        var options = new JsonSerializerOptions() { WriteIndented = true };
+                        var json = System.Text.Encoding.UTF8.GetBytes(JsonSerializer.Serialize(this, options));
                         fs.Write(json, 0, json.Length);
                     }
                     catch (Exception ex)

@@ -76,11 +76,11 @@ namespace obrenix.allinone.devices.MOJO7.Model
             CurrentDpiLevel = 1;
             // 3 * 8 = 24 colour bytes, each one set below.
             var count = 3 * 8;
-            List<byte> _temp = new List<byte>(count);
+            List<byte> dpiColor = new List<byte>(count);
             // SetCount is needed because capacity alone leaves Count at 0, and AsSpan would then
             // be empty.
-            CollectionsMarshal.SetCount(_temp, count);
-            var span = CollectionsMarshal.AsSpan(_temp);
+            CollectionsMarshal.SetCount(dpiColor, count);
+            var span = CollectionsMarshal.AsSpan(dpiColor);
             //测试用默认值
             span[0] = 0xff;
             span[1] = 0x00;
@@ -107,7 +107,7 @@ namespace obrenix.allinone.devices.MOJO7.Model
             span[22] = 0xa5;
             span[23] = 0x00;
 
-            DpiColor = _temp;
+            DpiColor = dpiColor;
             DpiIndicationType = 1;
         }
     }

@@ -29,7 +29,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
         /// Set while the receiver is plugged in. A Dongle Device is only created by a battery
         /// message that arrives while this is true.
         /// </summary>
-        private bool tmp_Dongle_Device;
+        private bool _isDonglePlugged;
 
         private static DeviceService _deviceService;
 
@@ -341,14 +341,14 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 _sleepDevice.Close();
                                 _sleepDevice = null;
                             }
-                            tmp_Dongle_Device = false;
+                            _isDonglePlugged = false;
                             _logger.Debug("Device [MOJO7] via Dongle was pull out.");
                         }
                         else if (wParam == 1)
                         {
                             // Plug-in only raises the flag. The Device is created when the first
                             // battery message arrives.
-                            tmp_Dongle_Device = true;
+                            _isDonglePlugged = true;
                             _logger.Debug("Device [MOJO7] via Dongle was plug in.");
                         }
                         break;
@@ -361,7 +361,7 @@ namespace obrenix.allinone.devices.MOJO7.Service
                                 // current, the receiver flag is set and HomePage exists. A current
                                 // USB device therefore blocks it.
                                 var capacity = (lParam.ToInt32() >> 8) * 10;
-                                if (_curDevice == null && tmp_Dongle_Device && DevicesManager.Instance.HomePage != null)
+                                if (_curDevice == null && _isDonglePlugged && DevicesManager.Instance.HomePage != null)
                                 {
                                     Dispatcher.CurrentDispatcher.Invoke(() =>
                                     {

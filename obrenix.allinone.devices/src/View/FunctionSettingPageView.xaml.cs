@@ -23,14 +23,10 @@ namespace obrenix.allinone.devices.MOJO7.View
         private FunctionSettingPageViewModel _viewModel;
         public IViewModel ViewModel => _viewModel;
 
-        private  TimeSpan _tsp;
-
         public List<ItemBase<int>> DpiLevelData { get; set; }
 
         public FunctionSettingPageView(IDevice device)
         {
-            _tsp = new TimeSpan(DateTime.Now.Ticks);
-
             InitializeComponent();
 
             _viewModel = CommunityToolkit.Mvvm.DependencyInjection.Ioc.Default.GetRequiredService<FunctionSettingPageViewModel>();
@@ -43,7 +39,7 @@ namespace obrenix.allinone.devices.MOJO7.View
 
             DpiLevelComboBox.ItemsSource = DpiLevelData;
             // DpiOnOff is used as the combo index, so it must stay within 0 to 3.
-            DpiLevelComboBox.SelectedIndex = (int)_viewModel.DpiOnOff;
+            DpiLevelComboBox.SelectedIndex = _viewModel.DpiOnOff;
 
 
 
@@ -75,7 +71,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                 }
             }
         }
-        private void DpiLevelComboBox_SelectionChanged(object _sender, SelectionChangedEventArgs _e)
+        private void DpiLevelComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var value = DpiLevelComboBox.SelectedItem as ItemBase<int>;
             if (value != null)

@@ -89,24 +89,24 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                 // This maps the offset level to a vertical shift of the centre marker: 0 gives
                 // -30, 1 gives -10, 2 gives 0, 3 gives +10 and 4 gives +30. Any other value falls
                 // back to -30. For example, level 4 gives Y = 146 + 30 = 176.
-                int is_add = -30;
+                int offset = -30;
                 switch (value) {
                     case 0:
                         break;
                     case 1:
-                        is_add += 20;
+                        offset += 20;
                         break;
                     case 2:
-                        is_add += 30;
+                        offset += 30;
                         break;
                     case 3:
-                        is_add += 40;
+                        offset += 40;
                         break;
                     case 4:
-                        is_add += 60;
+                        offset += 60;
                         break;
                 }
-                CenterPoint = new Point(DEFAULT_CENTER_POINT.X, DEFAULT_CENTER_POINT.Y + is_add);
+                CenterPoint = new Point(DEFAULT_CENTER_POINT.X, DEFAULT_CENTER_POINT.Y + offset);
             }
         }
 
@@ -295,7 +295,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
 
                         //构建传输结构体数据
                         DriverApi.SENSOR obj = profile.Sensor.ToStruct(profile.ProfileId);
-                        IntPtr senSocket_data = Marshal.AllocHGlobal(Marshal.SizeOf(obj));
+                        IntPtr sensorData = Marshal.AllocHGlobal(Marshal.SizeOf(obj));
                         try {
                             // A token passed to Task.Run only stops work that has not started. A send
                             // already running is not cut off after 10 seconds.
@@ -303,8 +303,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                 await Task.Run(() => {
                                     device.IsLoading = true;
                                     if (_device.Open_FeatureDevice()) {
-                                        Marshal.StructureToPtr(obj, senSocket_data, true);
-                                        int ret_1 = _device.SendSensorSetting(senSocket_data, 48u);
+                                        Marshal.StructureToPtr(obj, sensorData, true);
+                                        int ret_1 = _device.SendSensorSetting(sensorData, 48u);
                                         _logger.Info($"Set sensor result [{ret_1}].");
                                         profile.SaveToFile();
                                         // The result is true only when the device was opened and the
@@ -331,7 +331,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                         finally {
                             // This is freed only after the awaited send and its continuation finish,
                             // so the device call never reads released memory.
-                            Marshal.FreeHGlobal(senSocket_data);
+                            Marshal.FreeHGlobal(sensorData);
                         }
                     }
                 }

@@ -284,8 +284,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         public AssignmentItem Button7 { get => _button7; set => SetProperty(ref _button7, value, BUTTON_7); }
         public AssignmentItem SwitchProfile { get => _switchProfile; set => SetProperty(ref _switchProfile, value, SWITCH_PROFILE); }
 
-        private Boolean _isShifMode;
-        public Boolean IsShifMode { get => _isShifMode; set => SetProperty(ref _isShifMode, value); }
+        private Boolean _isShiftMode;
+        public Boolean IsShiftMode { get => _isShiftMode; set => SetProperty(ref _isShiftMode, value); }
 
         private LayoutType _layout;
         public LayoutType Layout

@@ -252,10 +252,10 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         /// <param name="profile"></param>
         public bool ChangeProfileName(ProfileModelItem profile)
         {
-            bool dulplicate = false;
+            bool duplicate = false;
 
             // Whitespace-only names are rejected, but the untrimmed Text is what gets stored.
-            if (profile.Value != null && !string.IsNullOrEmpty(profile.Text.Trim()) && !dulplicate)
+            if (profile.Value != null && !string.IsNullOrEmpty(profile.Text.Trim()) && !duplicate)
             {
                 profile.Value.ProfileName = profile.Text;
                 profile.Value.IsRenamed = true;
