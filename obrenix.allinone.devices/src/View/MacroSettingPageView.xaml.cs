@@ -569,7 +569,7 @@ namespace obrenix.allinone.devices.MOJO7.View
             }
 
             // The source item is held here; its actions are copied after the new item is placed.
-            MacroListItem listItem1 = _viewModel.SelectedMacro;
+            MacroListItem sourceItem = _viewModel.SelectedMacro;
 
             MacroItem macro = _viewModel.NewMacro();
 
@@ -610,7 +610,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                     device.MacroItems.Add(macro);
                 }
 
-                if (listItem1.DataContext is MacroItem item)
+                if (sourceItem.DataContext is MacroItem item)
                 {
                     item.Value.ForEach(p =>
                     {
@@ -983,9 +983,9 @@ namespace obrenix.allinone.devices.MOJO7.View
                     if (KeyInput.Key != HidKey.key_none)
                     {
                         var act = _viewModel.NewMacroAction(MacroActionType.Keyboard, MacroKeyActType.Press, KeyInput.Key, "");
-                        var act1 = _viewModel.NewMacroAction(MacroActionType.Keyboard, MacroKeyActType.Release, KeyInput.Key, "");
+                        var releaseAct = _viewModel.NewMacroAction(MacroActionType.Keyboard, MacroKeyActType.Release, KeyInput.Key, "");
 
-                        if (_viewModel.MacroActionListItems != null && act != null && act1 != null
+                        if (_viewModel.MacroActionListItems != null && act != null && releaseAct != null
                             && _viewModel.SelectedFolder != null && _viewModel.SelectedMacro != null)
                         {
                             if (_viewModel.SelectedMacro.DataContext is MacroItem macroItem)
@@ -1016,12 +1016,12 @@ namespace obrenix.allinone.devices.MOJO7.View
                                 // macroItem.Value, so both must hold the same steps in the same
                                 // order.
                                 _viewModel.MacroActionListItems.Insert(index, act);
-                                _viewModel.MacroActionListItems.Insert(index + 1, act1);
+                                _viewModel.MacroActionListItems.Insert(index + 1, releaseAct);
 
                                 act.Delay = _viewModel.DelayValue > 1270 ? 127 : _viewModel.DelayValue / 10;
-                                act1.Delay = _viewModel.DelayValue > 1270 ? 127 : _viewModel.DelayValue / 10;
+                                releaseAct.Delay = _viewModel.DelayValue > 1270 ? 127 : _viewModel.DelayValue / 10;
                                 macroItem.Value.Insert(index, act);
-                                macroItem.Value.Insert(index + 1, act1);
+                                macroItem.Value.Insert(index + 1, releaseAct);
 
                                 _viewModel.SaveMacro(_viewModel.SelectedFolder.Text, _viewModel.SelectedMacro.Text, macroItem);
                             }
@@ -1035,12 +1035,12 @@ namespace obrenix.allinone.devices.MOJO7.View
                 if (MouseEvent.IsChecked.Value)
                 {
                     var act = _viewModel.NewMacroAction(MacroActionType.Mouse, MacroKeyActType.Press, HidKeyMap.MouseButtonToHidKey(MouseInput.MouseButton), "");
-                    MacroAction act1 = null;
+                    MacroAction releaseAct = null;
                     // The click buttons 0 to 4 get a press and a release. The wheel (5, 6) and the
                     // tilt codes 7 and 8 get a press only.
                     if (MouseInput.MouseButton < 5)
                     {
-                        act1 = _viewModel.NewMacroAction(MacroActionType.Mouse, MacroKeyActType.Release, HidKeyMap.MouseButtonToHidKey(MouseInput.MouseButton), "");
+                        releaseAct = _viewModel.NewMacroAction(MacroActionType.Mouse, MacroKeyActType.Release, HidKeyMap.MouseButtonToHidKey(MouseInput.MouseButton), "");
                     }
 
                     if (_viewModel.MacroActionListItems != null && act != null && _viewModel.SelectedFolder != null && _viewModel.SelectedMacro != null)
@@ -1074,11 +1074,11 @@ namespace obrenix.allinone.devices.MOJO7.View
                             act.Delay = _viewModel.DelayValue > 1270 ? 127 : _viewModel.DelayValue / 10;
                             macroItem.Value.Insert(index, act);
 
-                            if (act1 != null)
+                            if (releaseAct != null)
                             {
-                                _viewModel.MacroActionListItems.Insert(index + 1, act1);
-                                act1.Delay = _viewModel.DelayValue > 1270 ? 127 : _viewModel.DelayValue / 10;
-                                macroItem.Value.Insert(index + 1, act1);
+                                _viewModel.MacroActionListItems.Insert(index + 1, releaseAct);
+                                releaseAct.Delay = _viewModel.DelayValue > 1270 ? 127 : _viewModel.DelayValue / 10;
+                                macroItem.Value.Insert(index + 1, releaseAct);
                             }
 
                             _viewModel.SaveMacro(_viewModel.SelectedFolder.Text, _viewModel.SelectedMacro.Text, macroItem);
