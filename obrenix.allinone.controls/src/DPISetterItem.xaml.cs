@@ -42,9 +42,9 @@ namespace obrenix.allinone.controls
         {
             if (e.NewValue is DpiSettingItem item)
             {
-                _tmp_X = item.Value.X;
-                _tmp_Y = item.Value.Y;
-                _tmp_XY = item.IsEnableXYAxis;
+                _savedX = item.Value.X;
+                _savedY = item.Value.Y;
+                _savedIsEnableXYAxis = item.IsEnableXYAxis;
             }
         }
 
@@ -310,9 +310,9 @@ namespace obrenix.allinone.controls
             }
         }
 
-        private int _tmp_X = 0;
-        private int _tmp_Y = 0;
-        private bool _tmp_XY = false;
+        private int _savedX = 0;
+        private int _savedY = 0;
+        private bool _savedIsEnableXYAxis = false;
         private bool _isTextBoxChange;
 
         /// <summary>
@@ -323,9 +323,9 @@ namespace obrenix.allinone.controls
         {
             if (!IsValueSaved)
             {
-                IsEnableXYAxis = this._tmp_XY;
-                X = this._tmp_X;
-                Y = this._tmp_Y;
+                IsEnableXYAxis = this._savedIsEnableXYAxis;
+                X = this._savedX;
+                Y = this._savedY;
                 IsValueSaved = true;
             }
         }
@@ -336,9 +336,9 @@ namespace obrenix.allinone.controls
         /// </summary>
         public void TempValueSave(bool isEnableXYAxis)
         {
-            _tmp_X = X;
-            _tmp_Y = Y;
-            _tmp_XY = isEnableXYAxis;
+            _savedX = X;
+            _savedY = Y;
+            _savedIsEnableXYAxis = isEnableXYAxis;
         }
         #endregion
 
@@ -384,7 +384,7 @@ namespace obrenix.allinone.controls
                         // retyping the saved value keeps IsValueSaved true.
                         if (this.IsValueSaved)
                         {
-                            if (_tmp_X != this.X)
+                            if (_savedX != this.X)
                             {
                                 this.IsValueSaved = false;
                             }
@@ -432,7 +432,7 @@ namespace obrenix.allinone.controls
 
                         if (this.IsValueSaved)
                         {
-                            if (_tmp_Y != this.Y)
+                            if (_savedY != this.Y)
                             {
                                 this.IsValueSaved = false;
                             }

@@ -211,10 +211,10 @@ public partial class DeviceMenuItem : UserControl
 	private static void OnSelectedStatusChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
 		DeviceMenuItem obj = (DeviceMenuItem)d;
-		bool flag = (bool)e.NewValue;
-		obj.ImagePath = (flag ? obj.ImageSelectedPath : obj.ImageDefaultPath);
-		obj.TextColor = (flag ? SELECTED_TEXT_BRUSH : DEFAULT_TEXT_BRUSH);
-		obj.BackgroundColor = (flag ? SELECTED_BACKGROUND_BRUSH : DEFAULT_BACKGROUND_BRUSH);
-		obj.ClickEffect.EffectEnable = !flag;
+		bool isSelected = (bool)e.NewValue;
+		obj.ImagePath = (isSelected ? obj.ImageSelectedPath : obj.ImageDefaultPath);
+		obj.TextColor = (isSelected ? SELECTED_TEXT_BRUSH : DEFAULT_TEXT_BRUSH);
+		obj.BackgroundColor = (isSelected ? SELECTED_BACKGROUND_BRUSH : DEFAULT_BACKGROUND_BRUSH);
+		obj.ClickEffect.EffectEnable = !isSelected;
 	}
 }

@@ -333,8 +333,8 @@ public partial class DeviceWidget : UserControl
 	private static void OnBatteryCapacityChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
 		DeviceWidget obj = (DeviceWidget)d;
-		int num = (int)e.NewValue;
-		obj.BatteryStatus = ((num <= 80) ? ((num <= 40) ? BatteryStatus.Low : BatteryStatus.Medium) : BatteryStatus.Full);
+		int capacity = (int)e.NewValue;
+		obj.BatteryStatus = ((capacity <= 80) ? ((capacity <= 40) ? BatteryStatus.Low : BatteryStatus.Medium) : BatteryStatus.Full);
 	}
 
 	/// <summary>

@@ -585,8 +585,8 @@ namespace obrenix.allinone.controls
             {
                 if (control.OnTextChanged!= null)
                 {
-                    var passFlag = control.OnTextChanged.Invoke(control, oldText);
-                    if (passFlag == false)
+                    var accepted = control.OnTextChanged.Invoke(control, oldText);
+                    if (accepted == false)
                     {
                         // Rolling back sets Text again, which runs this callback once more with
                         // the rejected name as the old value. Example: editing starts with
