@@ -24,21 +24,17 @@ public partial class DeviceMenuItem : UserControl
 
 	private static readonly SolidColorBrush SELECTED_TEXT_BRUSH = (SolidColorBrush)Application.Current.FindResource("AppTextSelectColor");
 
-	public static readonly DependencyProperty ImagePathProperty = DependencyProperty.Register("ImagePath", typeof(string), typeof(DeviceMenuItem), new PropertyMetadata("pack://application:,,,/obrenix.allinone.resources;component/Image/None.png"));
+	public static readonly DependencyProperty ImagePathProperty = DependencyProperty.Register("ImagePath", typeof(string), typeof(DeviceMenuItem), new PropertyMetadata(NONE_ICON_PATH));
 
-	public static readonly DependencyProperty ImageDefaultPathProperty = DependencyProperty.Register("ImageDefaultPath", typeof(string), typeof(DeviceMenuItem), new PropertyMetadata("pack://application:,,,/obrenix.allinone.resources;component/Image/None.png"));
+	public static readonly DependencyProperty ImageDefaultPathProperty = DependencyProperty.Register("ImageDefaultPath", typeof(string), typeof(DeviceMenuItem), new PropertyMetadata(NONE_ICON_PATH));
 
-	public static readonly DependencyProperty ImageSelectedPathProperty = DependencyProperty.Register("ImageSelectedPath", typeof(string), typeof(DeviceMenuItem), new PropertyMetadata("pack://application:,,,/obrenix.allinone.resources;component/Image/None.png"));
+	public static readonly DependencyProperty ImageSelectedPathProperty = DependencyProperty.Register("ImageSelectedPath", typeof(string), typeof(DeviceMenuItem), new PropertyMetadata(NONE_ICON_PATH));
 
 	public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(DeviceMenuItem), new PropertyMetadata(string.Empty));
 
 	public static readonly DependencyProperty TextColorProperty = DependencyProperty.Register("TextColor", typeof(SolidColorBrush), typeof(DeviceMenuItem), new PropertyMetadata(DEFAULT_TEXT_BRUSH));
 
-	/// <summary>
-	/// Registered as "BackgroundColor", which is the name bindings use. The field name plays no
-	/// part in binding.
-	/// </summary>
-	public static readonly DependencyProperty ItemBackgroundProperty = DependencyProperty.Register("BackgroundColor", typeof(SolidColorBrush), typeof(DeviceMenuItem), new PropertyMetadata(DEFAULT_BACKGROUND_BRUSH));
+	public static readonly DependencyProperty BackgroundColorProperty = DependencyProperty.Register("BackgroundColor", typeof(SolidColorBrush), typeof(DeviceMenuItem), new PropertyMetadata(DEFAULT_BACKGROUND_BRUSH));
 
 	public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(DeviceMenuItem), new PropertyMetadata(false, OnSelectedStatusChanged));
 
@@ -106,11 +102,11 @@ public partial class DeviceMenuItem : UserControl
 	{
 		get
 		{
-			return (SolidColorBrush)GetValue(ItemBackgroundProperty);
+			return (SolidColorBrush)GetValue(BackgroundColorProperty);
 		}
 		set
 		{
-			SetValue(ItemBackgroundProperty, value);
+			SetValue(BackgroundColorProperty, value);
 		}
 	}
 

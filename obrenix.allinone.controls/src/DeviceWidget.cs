@@ -47,7 +47,7 @@ public partial class DeviceWidget : UserControl
 	/// </summary>
 	public static readonly DependencyProperty BatteryStatusProperty = DependencyProperty.Register("BatteryStatus", typeof(BatteryStatus), typeof(DeviceWidget), new PropertyMetadata(BatteryStatus.Full, OnBatteryStatusChanged));
 
-	public static readonly DependencyProperty BatteryImagePathProperty = DependencyProperty.Register("BatteryImagePath", typeof(string), typeof(DeviceWidget), new PropertyMetadata("pack://application:,,,/obrenix.allinone.resources;component/Image/FullBattery.png"));
+	public static readonly DependencyProperty BatteryImagePathProperty = DependencyProperty.Register("BatteryImagePath", typeof(string), typeof(DeviceWidget), new PropertyMetadata(BATTERY_FULL_IMAGE_PATH));
 
 	public static readonly DependencyProperty BatteryCapacityProperty = DependencyProperty.Register("BatteryCapacity", typeof(int), typeof(DeviceWidget), new PropertyMetadata(100, OnBatteryCapacityChanged));
 
@@ -57,17 +57,17 @@ public partial class DeviceWidget : UserControl
 
 	public static readonly DependencyProperty IsShowBatteryProperty = DependencyProperty.Register("IsShowBattery", typeof(bool), typeof(DeviceWidget), new PropertyMetadata(true));
 
-	public static readonly DependencyProperty ConnectTypeImagePathProperty = DependencyProperty.Register("ConnectTypeImagePath", typeof(string), typeof(DeviceWidget), new PropertyMetadata("pack://application:,,,/obrenix.allinone.resources;component/Image/Connect_24G.png"));
+	public static readonly DependencyProperty ConnectTypeImagePathProperty = DependencyProperty.Register("ConnectTypeImagePath", typeof(string), typeof(DeviceWidget), new PropertyMetadata(CONNECT_24G_IMAGE_PATH));
 
 	/// <summary>
 	/// The default text is fetched once, in the language active when the type loads.
 	/// LanguageChangedNotiry refreshes it afterwards.
 	/// </summary>
-	public static readonly DependencyProperty ConnectTypeTextProperty = DependencyProperty.Register("ConnectTypeText", typeof(string), typeof(DeviceWidget), new PropertyMetadata(LanguangeManager.Instance.GetString("ConnectType_Dongle")));
+	public static readonly DependencyProperty ConnectTypeTextProperty = DependencyProperty.Register("ConnectTypeText", typeof(string), typeof(DeviceWidget), new PropertyMetadata(LanguangeManager.Instance.GetString(CONNECT_24G_TEXT_KEY)));
 
-	public static readonly DependencyProperty DeviceImagePathProperty = DependencyProperty.Register("DeviceImagePath", typeof(string), typeof(DeviceWidget), new PropertyMetadata("pack://application:,,,/obrenix.allinone.resources;component/Image/None.png"));
+	public static readonly DependencyProperty DeviceImagePathProperty = DependencyProperty.Register("DeviceImagePath", typeof(string), typeof(DeviceWidget), new PropertyMetadata(NONE_IMAGE_PATH));
 
-	public static readonly DependencyProperty ModelImagePathProperty = DependencyProperty.Register("ModelImagePath", typeof(string), typeof(DeviceWidget), new PropertyMetadata("pack://application:,,,/obrenix.allinone.resources;component/Image/None.png"));
+	public static readonly DependencyProperty ModelImagePathProperty = DependencyProperty.Register("ModelImagePath", typeof(string), typeof(DeviceWidget), new PropertyMetadata(NONE_IMAGE_PATH));
 
 	public static readonly DependencyProperty HoverBorderThicknessProperty = DependencyProperty.Register("HoverBorderThickness", typeof(Thickness), typeof(DeviceWidget), new PropertyMetadata(DEFAULT_BORDER_THICKNESS));
 
@@ -245,15 +245,15 @@ public partial class DeviceWidget : UserControl
 		case ConnectType.None:
 		case ConnectType.Dongle:
 			IsShowBattery = true;
-			ConnectTypeImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/Connect_24G.png";
-			ConnectTypeText = LanguangeManager.Instance.GetString("ConnectType_Dongle");
+			ConnectTypeImagePath = CONNECT_24G_IMAGE_PATH;
+			ConnectTypeText = LanguangeManager.Instance.GetString(CONNECT_24G_TEXT_KEY);
 			return;
 		case ConnectType.DirectRF:
 			break;
 		}
 		IsShowBattery = false;
-		ConnectTypeImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/Connect_Usb.png";
-		ConnectTypeText = LanguangeManager.Instance.GetString("ConnectType_Usb");
+		ConnectTypeImagePath = CONNECT_USB_IMAGE_PATH;
+		ConnectTypeText = LanguangeManager.Instance.GetString(CONNECT_USB_TEXT_KEY);
 	}
 
 	/// <summary>
@@ -310,15 +310,15 @@ public partial class DeviceWidget : UserControl
 		switch ((BatteryStatus)e.NewValue)
 		{
 		case BatteryStatus.Full:
-			obj.BatteryImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/FullBattery.png";
+			obj.BatteryImagePath = BATTERY_FULL_IMAGE_PATH;
 			obj.BatteryTextColor = FULL_STATE_COLOR;
 			break;
 		case BatteryStatus.Medium:
-			obj.BatteryImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/MediumBattery.png";
+			obj.BatteryImagePath = BATTERY_MEDIUM_IMAGE_PATH;
 			obj.BatteryTextColor = MEDIUM_STATE_COLOR;
 			break;
 		case BatteryStatus.Low:
-			obj.BatteryImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/LowBattery.png";
+			obj.BatteryImagePath = BATTERY_LOW_IMAGE_PATH;
 			obj.BatteryTextColor = LOW_STATE_COLOR;
 			break;
 		}
@@ -350,14 +350,14 @@ public partial class DeviceWidget : UserControl
 		case ConnectType.None:
 		case ConnectType.Dongle:
 			obj.IsShowBattery = true;
-			obj.ConnectTypeImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/Connect_24G.png";
-			obj.ConnectTypeText = LanguangeManager.Instance.GetString("ConnectType_Dongle");
+			obj.ConnectTypeImagePath = CONNECT_24G_IMAGE_PATH;
+			obj.ConnectTypeText = LanguangeManager.Instance.GetString(CONNECT_24G_TEXT_KEY);
 			return;
 		case ConnectType.DirectRF:
 			break;
 		}
 		obj.IsShowBattery = false;
-		obj.ConnectTypeImagePath = "pack://application:,,,/obrenix.allinone.resources;component/Image/Connect_Usb.png";
-		obj.ConnectTypeText = LanguangeManager.Instance.GetString("ConnectType_Usb");
+		obj.ConnectTypeImagePath = CONNECT_USB_IMAGE_PATH;
+		obj.ConnectTypeText = LanguangeManager.Instance.GetString(CONNECT_USB_TEXT_KEY);
 	}
 }

@@ -111,11 +111,7 @@ namespace obrenix.allinone.controls.KeyAssignControls
             set => SetValue(TextColorProperty, value);
         }
 
-        /// <summary>
-        /// Registered under "BackgroundColor", which is the name bindings must use, not
-        /// ItemBackground.
-        /// </summary>
-        public static readonly DependencyProperty ItemBackgroundProperty =
+        public static readonly DependencyProperty BackgroundColorProperty =
             DependencyProperty.Register(
                 "BackgroundColor",
                 typeof(SolidColorBrush),
@@ -124,8 +120,8 @@ namespace obrenix.allinone.controls.KeyAssignControls
 
         public SolidColorBrush BackgroundColor
         {
-            get => (SolidColorBrush)GetValue(ItemBackgroundProperty);
-            set => SetValue(ItemBackgroundProperty, value);
+            get => (SolidColorBrush)GetValue(BackgroundColorProperty);
+            set => SetValue(BackgroundColorProperty, value);
         }
 
         public static readonly DependencyProperty IsSelectedProperty =
