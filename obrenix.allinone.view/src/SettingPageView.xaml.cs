@@ -24,17 +24,17 @@ namespace obrenix.allinone.view
             DataContext = _viewModel;
 
             // 初始化页面控件
-            _settingGroup = [GenralText, ResetText, PopupText, AboutText];
+            _settingGroup = [GeneralText, ResetText, PopupText, AboutText];
             // Selecting General here and again on every Loaded means the page always opens on that
             // section.
-            GenralText.IsSelected = true;
+            GeneralText.IsSelected = true;
 
             Loaded += SettingPageView_Loaded;
         }
 
         private void SettingPageView_Loaded(object sender, RoutedEventArgs e)
         {
-            GenralText.IsSelected = true;
+            GeneralText.IsSelected = true;
             _viewModel.Refresh();
         }
 
