@@ -66,24 +66,24 @@ namespace obrenix.allinone.model
                 string appName = "obrenix";
                 string productName = "GalraZo H.U.D.";
 
-                string _toolPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appName, productName);
-                string _toolHIDPath2 = Path.Combine(_toolPath, "Settings");
+                string productPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appName, productName);
+                string settingsPath = Path.Combine(productPath, "Settings");
 
-                if (!Directory.Exists(_toolHIDPath2))
+                if (!Directory.Exists(settingsPath))
                 {
                     // The not-indexed attribute is set only when the folder is first created.
-                    Directory.CreateDirectory(_toolHIDPath2).Attributes |= FileAttributes.NotContentIndexed;
+                    Directory.CreateDirectory(settingsPath).Attributes |= FileAttributes.NotContentIndexed;
                 }
 
-                string _filePath = Path.Combine(_toolHIDPath2, name);
+                string filePath = Path.Combine(settingsPath, name);
                 // FileMode.OpenOrCreate does not truncate, so without this delete a shorter new
                 // file would keep trailing bytes of the old one.
-                if (File.Exists(_filePath))
+                if (File.Exists(filePath))
                 {
-                    File.Delete(_filePath);
+                    File.Delete(filePath);
                 }
 
-                using (var fs = new FileStream(_filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+                using (var fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
                 {
                     try
                     {
@@ -129,11 +129,11 @@ namespace obrenix.allinone.model
                 string appName = "obrenix";
                 string productName = "GalraZo H.U.D.";
 
-                string _toolPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appName, productName);
-                string _toolHIDPath2 = Path.Combine(_toolPath, "Settings");
-                string _filePath = Path.Combine(_toolHIDPath2, name);
+                string productPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appName, productName);
+                string settingsPath = Path.Combine(productPath, "Settings");
+                string filePath = Path.Combine(settingsPath, name);
 
-                using (var fs = File.Open(_filePath, FileMode.Open))
+                using (var fs = File.Open(filePath, FileMode.Open))
                 {
                     byte[] data = new byte[fs.Length];
                     fs.Read(data, 0, (int)fs.Length);
