@@ -199,9 +199,9 @@ namespace obrenix.allinone.devices.MOJO7
         public override IDevice Initialization()
         {
             base.Initialization();
-            Name = "M.O.J.O 7+";
-            DeviceImage = "pack://application:,,,/obrenix.allinone.devices;component/MOJO7/Image/Device.png";
-            ModelImage = "pack://application:,,,/obrenix.allinone.devices;component/MOJO7/Image/Model.png";
+            Name = NAME;
+            DeviceImage = DEVICE_IMAGE;
+            ModelImage = MODEL_IMAGE;
 
             _devicePage = new DeviceView().Initialization() as IDevicePageView;
             if (_devicePage is not null && MenuItems != null)
@@ -239,7 +239,7 @@ namespace obrenix.allinone.devices.MOJO7
         {
             IsLoading = true;
             var profiles = ProfileModel.Load(true, nameof(MOJO7));
-            profiles.Sort(new ProfileModel.AgeComparer() as IComparer<ProfileModel>);
+            profiles.Sort(new ProfileModel.AgeComparer());
             // Tops the list up to five entries by creating onboard profiles in the lowest free
             // ProfileId slots. For example, with ids 0 and 2 present, it adds 1, then 3, then 4.
             // Lists that already hold five or more entries are left as they are.
@@ -265,8 +265,8 @@ namespace obrenix.allinone.devices.MOJO7
                 {
                     // Profiles that were never renamed show the localized "Onboard" string
                     // followed by the 1-based id. ProfileId 2 shows with the number 3.
-                    var pn = profile.IsRenamed ? profile.ProfileName : $"{LanguangeManager.Instance.GetString("Onboard")}{profile.ProfileId + 1}";
-                    var item = new ProfileModelItem(profile.ProfileId, profile, pn);
+                    var name = profile.IsRenamed ? profile.ProfileName : $"{LanguangeManager.Instance.GetString("Onboard")}{profile.ProfileId + 1}";
+                    var item = new ProfileModelItem(profile.ProfileId, profile, name);
                     item.IsOnBoard = profile.IsOnBoard;
                     item.IsLinked = profile.IsLinked;
                     item.LinkedProgramInfo = profile.LinkedProgramInfo;
@@ -373,7 +373,7 @@ namespace obrenix.allinone.devices.MOJO7
                     if (profileItem is not null)
                     {
                         var profile = profileItem.Value as ProfileModel;
-                        if (profile is not null && profile != null && profile.Keys is not null)
+                        if (profile is not null && profile.Keys is not null)
                         {
                             // Each macro key index is queried once across all profiles. Indexes
                             // already in BoardMacros are not queried again.
@@ -537,7 +537,7 @@ namespace obrenix.allinone.devices.MOJO7
                 if (profileItem is not null)
                 {
                     var profile = profileItem.Value as ProfileModel;
-                    if (profile is not null && profile != null)
+                    if (profile is not null)
                     {
                         // Firmware below 1.19 is read one section per command. Newer firmware, or
                         // a version string that TryParse rejects, is read with one bulk query
@@ -629,7 +629,7 @@ namespace obrenix.allinone.devices.MOJO7
                                             };
                                             var rate = new RATE
                                             {
-                                                ProfileId = (byte)rate_data[2],
+                                                ProfileId = rate_data[2],
                                                 HZ = hz,
                                             };
                                             profile.Rate.SetValue(rate);
@@ -714,8 +714,6 @@ namespace obrenix.allinone.devices.MOJO7
 
                                     if (QueryOneProfileData(pData, profileId))
                                     {
-                                        var allData = new byte[300];
-                                        Marshal.Copy(pData, allData, 0, 300);
                                         // Layout of the bulk reply: byte 2 is the profile id, byte
                                         // 3 is the rate code, and the sensor struct starts at byte
                                         // 4. With struct sizes S, L and K, light starts at S+6,
@@ -1018,7 +1016,7 @@ namespace obrenix.allinone.devices.MOJO7
         public override async void SendProfile(IProfileModelItem profileItem)
         {
             if (profileItem is null) return;
-            if (profileItem.Value is not ProfileModel profile || profile is null) return;
+            if (profileItem.Value is not ProfileModel profile) return;
             IntPtr keys_data = default;
             IntPtr light_data = default;
             IntPtr sensor_data = default;
@@ -1137,17 +1135,17 @@ namespace obrenix.allinone.devices.MOJO7
         /// </summary>
         public override async void CheckFwNewUpdate(bool isUpdate)
         {
-            var fwVersion = await FwUpdateUtils.Instance
+            var versionItem = await FwUpdateUtils.Instance
                 .CheckForUpdatesAsync("https://firmware.example/allinone/MMO7+/fwupdate.json");
             // A device or published version that does not parse offers no update.
-            if (fwVersion != null && Version.TryParse(_fwVersion, out var dVersion) && Version.TryParse(fwVersion.Version, out var uVersion))
+            if (versionItem != null && Version.TryParse(_fwVersion, out var deviceVersion) && Version.TryParse(versionItem.Version, out var updateVersion))
             {
                 UiDispatcher.Invoke(() =>
                 {
-                    IsFwNewUpdate = uVersion > dVersion;
+                    IsFwNewUpdate = updateVersion > deviceVersion;
                     DevicesManager.Instance.NewFwChecked();
                 });
-                if (uVersion > dVersion && isUpdate)
+                if (updateVersion > deviceVersion && isUpdate)
                 {
                     await FwUpdateUtils.Instance.ApplyUpdateAsync(
                         (double progress) =>
@@ -1168,7 +1166,7 @@ namespace obrenix.allinone.devices.MOJO7
                                 FwUpdateInfo = LanguangeManager.Instance.GetString(msg) ?? "";
                             });
                         },
-                        fwVersion);
+                        versionItem);
                 }
             }
 
