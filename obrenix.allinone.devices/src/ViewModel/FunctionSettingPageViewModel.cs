@@ -31,7 +31,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         private Point _centerPoint = DEFAULT_CENTER_POINT;
         private byte _dpiOnOff = 1;
         private byte _currentDpiLevel = 0;
-        private byte _dipIndicationType = 0;
+        private byte _dpiIndicationType = 0;
         private ObservableCollection<DpiSettingItem> _dpiItems = new ObservableCollection<DpiSettingItem>();
         private DpiSettingItem _selectDpiItem;
         private byte _rate = 0;
@@ -60,7 +60,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                 // Nothing is sent to the device until SaveAimDpi runs, which clears the flag.
                 SetProperty(ref _aimDpi, value);
                 if(_device != null && _device.CurProfile != null) {
-                    if(((IModel<IProfileModel>)_device.CurProfile).Value is ProfileModel profile && profile.Keys != null) {
+                    if(_device.CurProfile.Value is ProfileModel profile && profile.Keys != null) {
                         profile.AimDpi = value;
                         profile.SaveToFile();
                         IsAimDpiChange = true;
@@ -133,9 +133,9 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                 IsValueSaved = DpiItems[value - 1].IsValueSaved;
             }
         }
-        public byte DipIndicationType {
-            get => _dipIndicationType; 
-            set => SetProperty(ref _dipIndicationType, value);
+        public byte DpiIndicationType {
+            get => _dpiIndicationType; 
+            set => SetProperty(ref _dpiIndicationType, value);
         }
 
         public ObservableCollection<DpiSettingItem> DpiItems {
@@ -191,7 +191,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         public override void Refresh() {
             if (Device is Device device && device.CurProfile != null) {
                 if (device.CurProfile is ProfileModelItem item) {
-                    if (item.Value is ProfileModel profile && profile is ProfileModel keys && keys.Sensor != null && keys.Rate != null) {
+                    if (item.Value is ProfileModel profile && profile.Sensor != null && profile.Rate != null) {
                         // Refresh writes the backing fields through SetProperty instead of the
                         // public setters. The UI updates, but the Save or SaveRate calls those
                         // setters start do not run, so loading a profile does not send it back.
@@ -396,7 +396,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
         public async Task<bool> SaveAimDpi() {
             IsAimDpiChange = false;
             if(_device != null && _device.CurProfile != null) {
-                if(((IModel<IProfileModel>)_device.CurProfile).Value is ProfileModel profile && profile.Keys != null) {
+                if(_device.CurProfile.Value is ProfileModel profile && profile.Keys != null) {
                     bool isNeedSend = false;
                     foreach(var keysPair in profile.Keys) {
                         foreach (var btn in keysPair.Value.GetButtons()) {
@@ -406,14 +406,14 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                 // in 50-DPI steps with type 0. For example, 20000 gives index 200
                                 // with type 1, and 350 gives index 7 with type 0. Both ranges end
                                 // at 255.
-                                int newAdpi = profile.AimDpi > 25500 ? 25500 : profile.AimDpi;
-                                if(newAdpi > 12750) {
+                                int aimDpi = profile.AimDpi > 25500 ? 25500 : profile.AimDpi;
+                                if(aimDpi > 12750) {
                                     btn.ModifyKeyCodeType = 1;
-                                    btn.KeyIndex = (byte)(newAdpi / 2 / 50);
+                                    btn.KeyIndex = (byte)(aimDpi / 2 / 50);
                                 }
                                 else {
                                     btn.ModifyKeyCodeType = 0;
-                                    btn.KeyIndex = (byte)(newAdpi / 50);
+                                    btn.KeyIndex = (byte)(aimDpi / 50);
                                 }
                                 isNeedSend = true;
                             }
@@ -439,16 +439,16 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                                     Marshal.StructureToPtr(obj, keys_data, true);
                                     // The result is true only when the device was opened and every
                                     // send returned 1.
-                                    ret = _device.SendKeys(keys_data, (uint)91) == 1;
+                                    ret = _device.SendKeys(keys_data, 91) == 1;
                                     if(_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
-                                    ret &= _device.SendKeys(keys_data, (uint)91) == 1;
+                                    ret &= _device.SendKeys(keys_data, 91) == 1;
                                     if (_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
                                     Marshal.StructureToPtr(keys_fn, keys_data, true);
-                                    ret &= _device.SendKeys_Fn(keys_data, (uint)91) == 1;
+                                    ret &= _device.SendKeys_Fn(keys_data, 91) == 1;
                                     if (_device.ConnectType == ConnectType.DirectRF) {
                                         await Task.Delay(200);
                                     }
@@ -493,11 +493,11 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel {
                 item.IsSelected = false;
             }
             // With X/Y split on, the notice shows both axes; otherwise it shows only X.
-            string para = $"{GetString("CurrDpi")} {(SelectDpiItem == null ? (object)0 : (SelectDpiItem.IsEnableXYAxis ? $"X:{SelectDpiItem.Value.X} Y:{SelectDpiItem.Value.Y}" : (object)SelectDpiItem.Value.X))}";
+            string content = $"{GetString("CurrDpi")} {(SelectDpiItem == null ? (object)0 : (SelectDpiItem.IsEnableXYAxis ? $"X:{SelectDpiItem.Value.X} Y:{SelectDpiItem.Value.Y}" : (object)SelectDpiItem.Value.X))}";
             if (_device != null && _settingData.IsDpiNotify) {
                 _device.PopupMessageNotify(new NotifyData {
                     Title = GetString("SwitchDpi"),
-                    Content = para
+                    Content = content
                 });
             }
         }

@@ -1342,7 +1342,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
 
                         foreach (IProfileModelItem profile in _device.Profiles)
                         {
-                            if (profile is ProfileModelItem pItem && pItem.Value is ProfileModel model && model != null)
+                            if (profile is ProfileModelItem pItem && pItem.Value is ProfileModel model)
                             {
                                 // Only each macro's Index is compared here, not the other ids in
                                 // its ListIndex.
