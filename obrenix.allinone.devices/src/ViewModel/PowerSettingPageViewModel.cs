@@ -85,8 +85,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         {
             if (_device == null) return false;
             bool ret = false;
-            var device = Device;
-            if (device is Device m)
+            if (Device is Device device)
             {
                 try
                 {
@@ -96,31 +95,31 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                     {
                         await System.Threading.Tasks.Task.Run(() =>
                         {
-                            m.IsLoading = true;
+                            device.IsLoading = true;
                             // Only WakeMode is sent to the device here. IsSleep and SleepTime are
                             // not written by Save.
-                            ret = m.SetWakeMode(WakeMode);
+                            ret = device.SetWakeMode(WakeMode);
                         }, cts.Token).ContinueWith(p =>
                         {
                             if (p.IsFaulted)
                             {
-                                Exception? ex = p.Exception as Exception;
+                                Exception? ex = p.Exception;
                                 while (ex != null)
                                 {
                                     _logger.Error(ex);
                                     ex = ex.InnerException;
                                 }
                             }
-                            m.IsLoading = false;
+                            device.IsLoading = false;
                         });
                     }
                 }
-                catch (Exception x)
+                catch (Exception ex)
                 {
                     ret = false;
-                    _logger.Error(x.Message);
-                    _logger.Error(x.StackTrace);
-                    _logger.Debug($"Set WakeMode error [{x.Message}].");
+                    _logger.Error(ex.Message);
+                    _logger.Error(ex.StackTrace);
+                    _logger.Debug($"Set WakeMode error [{ex.Message}].");
                 }
             }
             return ret;
@@ -131,7 +130,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         /// </summary>
         public void Cancel()
         {
-            if (Device is Device m)
+            if (Device is Device)
             {
                 Refresh();
             }
