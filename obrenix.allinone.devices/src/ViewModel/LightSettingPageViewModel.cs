@@ -22,7 +22,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
     {
         #region 字段
         //灯光模式
-        public List<LightModeItem> lightModeData = new List<LightModeItem>();
+        private List<LightModeItem> _lightModeData = new List<LightModeItem>();
         //灯光模式索引
         private byte _lightMode = 1;
         //灯光呼吸速度
@@ -57,8 +57,8 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         /// </summary>
         public List<LightModeItem> LightModeData
         {
-            get => lightModeData;
-            set => SetProperty(ref lightModeData, value);
+            get => _lightModeData;
+            set => SetProperty(ref _lightModeData, value);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                 SetProperty(ref _lightMode, value);
                 // Mode 0 hides all three controls. Brightness shows for any other mode, breath
                 // speed for every mode but 1, and the colour picker for every mode but 3 and 4.
-                IsShowBrightness = value != 0 && value != 0x00;
+                IsShowBrightness = value != 0x00;
                 IsShowBreathSpeed = value != 0 && value != 0x01;
                 IsShowColorPick = value != 0 && value != 0x03 && value != 0x04;
             }
@@ -193,7 +193,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                 {
                     if (item.Value is ProfileModel profile)
                     {
-                        if (profile != null && profile.Light != null)
+                        if (profile.Light != null)
                         {
                             // The fields are written directly, so the LightMode setter and its
                             // visibility logic do not run here.
@@ -209,7 +209,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
 
                             // Recomputed through the properties so visibility follows the same
                             // rules as the LightMode setter.
-                            IsShowBrightness = _lightMode != 0 && _lightMode != 0x00;
+                            IsShowBrightness = _lightMode != 0x00;
                             IsShowBreathSpeed = _lightMode != 0 && _lightMode != 0x01;
                             IsShowColorPick = _lightMode != 0 && _lightMode != 0x03 && _lightMode != 0x04;
                         }
@@ -232,7 +232,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                 {
                     if (item.Value is ProfileModel profile)
                     {
-                        if (profile != null && profile.Light != null)
+                        if (profile.Light != null)
                         {
                             // The profile is updated before anything is sent, so it keeps the new
                             // values even when the device cannot be opened or the send fails.
@@ -260,12 +260,12 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                                         {
                                             Marshal.StructureToPtr(light, data, true);
                                             _logger.Info($"Set light [Mode:{profile.Light.LightMode}] [Speed:{profile.Light.BreathSpeed}] [Brightness:{profile.Light.LightBrightness}] [R:{profile.Light.FixedColor.R} G:{profile.Light.FixedColor.G} B:{profile.Light.FixedColor.B}] [Sleep:{profile.Light.SleepTime}]");
-                                            var res = _device.SendLight(data, 9);
-                                            _logger.Info($"Set light result [{(res)}].");
+                                            var result = _device.SendLight(data, 9);
+                                            _logger.Info($"Set light result [{result}].");
                                             // The profile file is written whatever the send
                                             // returned; only a result of 1 counts as success.
                                             profile.SaveToFile();
-                                            ret = res == 1;
+                                            ret = result == 1;
                                         }
                                     }, cts.Token).ContinueWith((p) => {
                                         if (p.IsFaulted)
