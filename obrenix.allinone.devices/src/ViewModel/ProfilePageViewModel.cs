@@ -149,7 +149,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                 {
                     // Each item gets the device's on-board list so it can later be swapped into an
                     // on-board slot.
-                    var p = new ProfileModelItem(item.ProfileId, item, item.ProfileName)
+                    var profileItem = new ProfileModelItem(item.ProfileId, item, item.ProfileName)
                     {
                         IsOnBoard = item.IsOnBoard,
                         IsLinked = item.IsLinked,
@@ -157,7 +157,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                         LinkedProgramInfo = item.LinkedProgramInfo,
                         OnBoardProfiles = device.Profiles
                     };
-                    _profiles.Add(p);
+                    _profiles.Add(profileItem);
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             // With 1 and 2 taken, the new profile is 3. The file is saved before the item is
             // added. Without a device, null is returned.
             int i = 0;
-            ProfileModelItem? p = null;
+            ProfileModelItem? profile = null;
             do
             {
                 try
@@ -189,7 +189,7 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                             var profileModel = ProfileModel.New(0, name);
                             profileModel.IsRenamed = true;
                             profileModel.SaveToFile();
-                            p = new ProfileModelItem(0, profileModel, name)
+                            profile = new ProfileModelItem(0, profileModel, name)
                             {
                                 IsOnBoard = false,
                                 IsLinked = false,
@@ -199,19 +199,19 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                         }
                     }
                 }
-                catch (Exception x)
+                catch (Exception ex)
                 {
                     // An exception ends the search, and null is returned with nothing added.
-                    _logger.Error(x);
+                    _logger.Error(ex);
                     break;
                 }
-            } while (p == null && Device is Device);
+            } while (profile == null && Device is Device);
 
-            if (p != null)
+            if (profile != null)
             {
-                Profiles.Add(p);
+                Profiles.Add(profile);
             }
-            return p;
+            return profile;
         }
 
         /// <summary>
