@@ -147,9 +147,9 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                         {
                             using (FileStream fs = file.OpenRead())
                             {
-                                byte[] item1 = new byte[fs.Length];
-                                fs.Read(item1, 0, item1.Length);
-                                MacroItem macro = JsonSerializer.Deserialize<MacroItem>(item1);
+                                byte[] bytes = new byte[fs.Length];
+                                fs.Read(bytes, 0, bytes.Length);
+                                MacroItem macro = JsonSerializer.Deserialize<MacroItem>(bytes);
                                 // The file it was read from, whatever Path the JSON holds.
                                 macro.Path = file.FullName;
 
@@ -186,12 +186,12 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             {
                 try
                 {
-                    string _text = $"{LanguangeManager.Instance.GetString("MacroFolder")} {++num}";
-                    var _path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", _text);
-                    if (!System.IO.Directory.Exists(_path))
+                    string name = $"{LanguangeManager.Instance.GetString("MacroFolder")} {++num}";
+                    var path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", name);
+                    if (!System.IO.Directory.Exists(path))
                     {
-                        System.IO.Directory.CreateDirectory(_path).Attributes |= System.IO.FileAttributes.NotContentIndexed;
-                        folder = new MacroFolderItem(0, new List<MacroItem>(), _text);
+                        System.IO.Directory.CreateDirectory(path).Attributes |= System.IO.FileAttributes.NotContentIndexed;
+                        folder = new MacroFolderItem(0, new List<MacroItem>(), name);
                     }
                 }
                 catch (Exception ex)
@@ -265,17 +265,17 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
             {
                 try
                 {
-                    string _text = $"{LanguangeManager.Instance.GetString("Macro")} {++num}";
-                    var _path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", SelectedFolder.Text);
+                    string name = $"{LanguangeManager.Instance.GetString("Macro")} {++num}";
+                    var folderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", SelectedFolder.Text);
                     //宏目录是否存在
-                    if (System.IO.Directory.Exists(_path))
+                    if (System.IO.Directory.Exists(folderPath))
                     {
-                        var fp = System.IO.Path.Combine(_path, _text + ".macro");
-                        if (!System.IO.File.Exists(fp))
+                        var filePath = System.IO.Path.Combine(folderPath, name + ".macro");
+                        if (!System.IO.File.Exists(filePath))
                         {
-                            macro = new MacroItem(0, new List<MacroAction>(), _text) { Path = fp };
+                            macro = new MacroItem(0, new List<MacroAction>(), name) { Path = filePath };
                             var json = JsonSerializer.Serialize(macro, new JsonSerializerOptions() { WriteIndented = true });
-                            System.IO.File.WriteAllBytes(fp, Encoding.UTF8.GetBytes(json));
+                            System.IO.File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(json));
                         }
                     }
                     else
@@ -297,13 +297,13 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         /// </summary>
         public bool DeleteMacro(string folder, string name)
         {
-            var _path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder, name + ".macro");
+            var path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder, name + ".macro");
             //宏文件是否已存在
-            if (System.IO.File.Exists(_path))
+            if (System.IO.File.Exists(path))
             {
                 try
                 {
-                    System.IO.File.Delete(_path);
+                    System.IO.File.Delete(path);
                     return true;
                 }
                 catch (Exception ex)
@@ -374,25 +374,25 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                 {
                     using (FileStream fs = File.OpenRead(path))
                     {
-                        byte[] item1 = new byte[fs.Length];
-                        fs.Read(item1, 0, item1.Length);
-                        macro = JsonSerializer.Deserialize<MacroItem>(item1);
+                        byte[] bytes = new byte[fs.Length];
+                        fs.Read(bytes, 0, bytes.Length);
+                        macro = JsonSerializer.Deserialize<MacroItem>(bytes);
 
                         if (macro != null)
                         {
-                            string fp = string.Empty;
+                            string filePath = string.Empty;
                             int i = 0;
-                            fp = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder, macro.Text + ".macro");
+                            filePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder, macro.Text + ".macro");
                             // Example: with Jump.macro and Jump (1).macro present, the file
                             // becomes Jump (2).macro and Text becomes Jump (2).
-                            while (File.Exists(fp))
+                            while (File.Exists(filePath))
                             {
                                 i++;
-                                fp = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder, $"{macro.Text} ({i}).macro");
+                                filePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder, $"{macro.Text} ({i}).macro");
                             }
                             // The name comes from the imported file and may contain path parts;
                             // this check keeps the write directly inside the target folder.
-                            if (!IsFileInFolder(fp, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder)))
+                            if (!IsFileInFolder(filePath, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder)))
                             {
                                 _logger.Error($"Invalid macro name: {macro.Text}");
                                 return null;
@@ -404,11 +404,11 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
                             // Index and Path read from the imported file are replaced by local
                             // values.
                             macro.Index = 0;
-                            macro.Path = fp;
+                            macro.Path = filePath;
 
                             // 序列化并写入新文件
                             string json = JsonSerializer.Serialize(macro, new JsonSerializerOptions { WriteIndented = true });
-                            File.WriteAllBytes(fp, Encoding.UTF8.GetBytes(json));
+                            File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(json));
                         }
                     }
                 }
@@ -433,18 +433,18 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         /// </summary>
         public bool SaveMacro(string folder, string name, MacroItem item)
         {
-            var _path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder, name + ".macro");
-            if (File.Exists(_path))
+            var path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Macro", folder, name + ".macro");
+            if (File.Exists(path))
             {
                 try
                 {
                     // Written in full beside the file first, so a failed write keeps the saved
                     // macro.
-                    item.Path = _path;
+                    item.Path = path;
                     string json = JsonSerializer.Serialize(item, new JsonSerializerOptions { WriteIndented = true });
-                    File.WriteAllBytes(_path + ".tmp", Encoding.UTF8.GetBytes(json));
-                    File.Delete(_path);
-                    File.Move(_path + ".tmp", _path);
+                    File.WriteAllBytes(path + ".tmp", Encoding.UTF8.GetBytes(json));
+                    File.Delete(path);
+                    File.Move(path + ".tmp", path);
                     return true;
                 }
                 catch (UnauthorizedAccessException ex) { _logger.Error($"权限不足: {ex.Message}"); }
@@ -486,8 +486,6 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         }
         public MacroAction NewMacroAction(MacroActionType type, int delay = 0, string text = "")
         {
-            string sType = LanguangeManager.Instance.GetString(EnumUtility.GetName(type));
-            string sKey = EnumUtility.GetName(default(HidKey));
             var key = HidKey.key_25M;
             // Key marks the unit of the delay: 25 ms up to 6375, 50 ms up to 12750 and 100 ms
             // above. The 25500 cap applies after that choice, so 30000 gives the 100 ms unit,
@@ -508,8 +506,6 @@ namespace obrenix.allinone.devices.MOJO7.ViewModel
         }
         public MacroAction NewMacroAction(MacroActionType type, string text = "")
         {
-            string sType = LanguangeManager.Instance.GetString(EnumUtility.GetName(type));
-            string sKey = EnumUtility.GetName(default(HidKey));
 
             return new MacroAction(0, type, text);
         }
