@@ -33,18 +33,18 @@ namespace obrenix.allinone.devices.MOJO7.View
         private void LightSettingPageView_Loaded(object sender, RoutedEventArgs e)
         {
             // A null or non-bitmap source is left untinted.
-            var bmpImage = this.LightImg_Left.Source as System.Windows.Media.Imaging.BitmapSource;
+            var leftImage = this.LightImg_Left.Source as System.Windows.Media.Imaging.BitmapSource;
 
-            if (bmpImage != null)
+            if (leftImage != null)
             {
-                this.LightImg_Left.Source = ImageUtil.ChangePngImageColor(bmpImage, this._viewModel.FixedColor);
+                this.LightImg_Left.Source = ImageUtil.ChangePngImageColor(leftImage, this._viewModel.FixedColor);
             }
 
-            var bmpImage1 = this.LightImg_Right.Source as System.Windows.Media.Imaging.BitmapSource;
+            var rightImage = this.LightImg_Right.Source as System.Windows.Media.Imaging.BitmapSource;
 
-            if (bmpImage1 != null)
+            if (rightImage != null)
             {
-                this.LightImg_Right.Source = ImageUtil.ChangePngImageColor(bmpImage1, this._viewModel.FixedColor);
+                this.LightImg_Right.Source = ImageUtil.ChangePngImageColor(rightImage, this._viewModel.FixedColor);
             }
         }
 
@@ -59,7 +59,7 @@ namespace obrenix.allinone.devices.MOJO7.View
             this.LightModeComboBox.SelectionChanged += LightModeComboBox_SelectionChanged;
             // The mode's numeric value is used as the index, so LightModeData must list modes in
             // enum order. The handler is already attached, so this assignment also runs it.
-            this.LightModeComboBox.SelectedIndex = (int)this._viewModel.LightMode;
+            this.LightModeComboBox.SelectedIndex = this._viewModel.LightMode;
             
             return this;
         }
@@ -91,18 +91,18 @@ namespace obrenix.allinone.devices.MOJO7.View
         {
             // Source already holds the bitmap from the previous tint, so each new colour is
             // applied to the tinted image rather than the original.
-            var bmpImage = this.LightImg_Left.Source as System.Windows.Media.Imaging.BitmapSource;
+            var leftImage = this.LightImg_Left.Source as System.Windows.Media.Imaging.BitmapSource;
 
-            if (bmpImage != null)
+            if (leftImage != null)
             {
-                this.LightImg_Left.Source = ImageUtil.ChangePngImageColor(bmpImage, color);
+                this.LightImg_Left.Source = ImageUtil.ChangePngImageColor(leftImage, color);
             }
 
-            var bmpImage1 = this.LightImg_Right.Source as System.Windows.Media.Imaging.BitmapSource;
+            var rightImage = this.LightImg_Right.Source as System.Windows.Media.Imaging.BitmapSource;
 
-            if (bmpImage1 != null)
+            if (rightImage != null)
             {
-                this.LightImg_Right.Source = ImageUtil.ChangePngImageColor(bmpImage1, color);
+                this.LightImg_Right.Source = ImageUtil.ChangePngImageColor(rightImage, color);
             }
         }
     }
