@@ -127,7 +127,7 @@ public partial class DeviceMenuItem : UserControl
 	public DeviceMenuItem()
 	{
 		InitializeComponent();
-		base.Loaded += DeviceMenuItem_Loaded;
+		Loaded += DeviceMenuItem_Loaded;
 	}
 
 	/// <summary>

@@ -9,9 +9,9 @@ public partial class DialogWindow : Window
 	public DialogWindow()
 	{
 		InitializeComponent();
-		base.Loaded += DialogWindow_Loaded;
+		Loaded += DialogWindow_Loaded;
 		// Centring on the owner needs Owner set before showing.
-		base.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+		WindowStartupLocation = WindowStartupLocation.CenterOwner;
 	}
 
 	/// <summary>
@@ -19,7 +19,7 @@ public partial class DialogWindow : Window
 	/// </summary>
 	private void DialogWindow_Loaded(object sender, RoutedEventArgs e)
 	{
-		if (base.DataContext is NotifyData notifyData)
+		if (DataContext is NotifyData notifyData)
 		{
 			Content.Text = notifyData.Content;
 			Title.Text = notifyData.Title;
@@ -31,19 +31,19 @@ public partial class DialogWindow : Window
 	/// </summary>
 	private void Exit_OnClick(ClickableImage sender)
 	{
-		base.DialogResult = false;
+		DialogResult = false;
 		Close();
 	}
 
 	private void Confirm_OnClick(CustomButton sender)
 	{
-		base.DialogResult = true;
+		DialogResult = true;
 		Close();
 	}
 
 	private void Cancel_OnClick(CustomButton sender)
 	{
-		base.DialogResult = false;
+		DialogResult = false;
 		Close();
 	}
 }
