@@ -150,7 +150,7 @@ namespace obrenix.allinone.devices.MOJO7.View
                         // The high word of wParam is the signed wheel delta, and the short cast
                         // keeps its sign. 0xFF88 becomes -120 (tilt left), and 120 means tilt
                         // right.
-                        var val = (short)((wParam.ToInt64() >> 16) & 0xffff);
+                        var delta = (short)((wParam.ToInt64() >> 16) & 0xffff);
                         if (MouseEvent.IsChecked.HasValue)
                         {
                             if (MouseEvent.IsChecked.Value)
@@ -161,8 +161,8 @@ namespace obrenix.allinone.devices.MOJO7.View
                                 // click buttons 0 to 4.
                                 if (MouseInput.IsSelected)
                                 {
-                                    MouseInput.SetText(val >= 0 ? "TiltRight" : "TiltLeft");
-                                    MouseInput.MouseButton = val >= 0 ? 8 : 7;
+                                    MouseInput.SetText(delta >= 0 ? "TiltRight" : "TiltLeft");
+                                    MouseInput.MouseButton = delta >= 0 ? 8 : 7;
                                     handled = true;
                                 }
                             }
@@ -1247,18 +1247,18 @@ namespace obrenix.allinone.devices.MOJO7.View
             {
                 if (_viewModel.CurrMacro != null)
                 {
-                    string s = rb.Tag.ToString();
-                    if (s != null)
+                    string tag = rb.Tag.ToString();
+                    if (tag != null)
                     {
-                        if (s == "LoopCount")
+                        if (tag == "LoopCount")
                         {
                             _viewModel.CurrMacro.LoopType = LoopType.LoopCount;
                         }
-                        else if (s == "LoopToPressAgain")
+                        else if (tag == "LoopToPressAgain")
                         {
                             _viewModel.CurrMacro.LoopType = LoopType.LoopToPressAgain;
                         }
-                        else if (s == "LoopToRelease")
+                        else if (tag == "LoopToRelease")
                         {
                             _viewModel.CurrMacro.LoopType = LoopType.LoopToRelease;
                         }
